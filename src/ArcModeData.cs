@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ArcModeData
+{
+    public int ArcCount;
+    public bool Synced;
+    public float RotationSpeed;
+}

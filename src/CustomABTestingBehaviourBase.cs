@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CustomABTestingBehaviourBase : MonoBehaviour
+{
+    public virtual void SetupOnStart()
+    {
+    }
+}

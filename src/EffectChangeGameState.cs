@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class EffectChangeGameState : MonoBehaviour
+{
+    public State GameState;
+
+    public void Execute()
+    {
+        GameState.MyStateMachine.ChangeState(GameState);
+    }
+}

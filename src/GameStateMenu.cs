@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameStateMenu : State
+{
+    public Slider VolumeSlider;
+
+    public override void OnStateStart(State lastState)
+    {
+        base.OnStateStart(lastState);
+
+        if (lastState == null)
+        {
+            Application.targetFrameRate = 60;
+            AudioManager.Instance.LoadVolume();
+            VolumeSlider.value = AudioManager.Instance.SliderVolume;
+        }
+
+        GameStateSetup gss = GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup;
+        gss.AutoGoToGameplay = true; //Menu is always transparent
+    }
+
+    public override void OnStateUpdate (float t)
+    {
+        base.OnStateUpdate(t);
+    }
+
+    public override void OnStateEnd(State nextState)
+    {
+        base.OnStateEnd(nextState);
+
+        AudioManager.Instance.SaveVolume();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "LevelData", menuName = "Belvaren/LevelData")]
+public class LevelData : ScriptableObject
+{
+    public PotteryModelData TargetModelData;
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Manager/Localization/LocalizationSpriteData", fileName = "LocalizationSpriteData")]
+public class LocalizationSpriteData : ScriptableObject
+{
+    public string Key;
+    public List<LanguageSpriteData> LanguageSpriteDataList = new List<LanguageSpriteData>();
+
+    public Sprite GetSprite(string languageID)
+    {
+        for (int i = 0; i < LanguageSpriteDataList.Count; i++)
+        {
+            if (LanguageSpriteDataList[i].LanguageID.Equals(languageID))
+            {
+                return LanguageSpriteDataList[i].Sprite;
+            }
+        }
+        Debug.LogError("No sprite found for language \"" + languageID + "\" in asset " + name, this);
+        return LanguageSpriteDataList[0].Sprite;
+    }
+
+    [Serializable]
+    public class LanguageSpriteData
+    {
+        public string LanguageID;
+        public Sprite Sprite;
+    }
+}
