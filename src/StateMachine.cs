@@ -86,13 +86,13 @@ public class StateMachine : MonoBehaviour {
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <returns></returns>
-    public State GetState<T>()
+    public T GetState<T>() where T : State
     {
         foreach (var state in States)
         {
             if (state.GetType() == typeof(T))
             {
-                return state;
+                return (T)state;
             }
         }
         return null;
