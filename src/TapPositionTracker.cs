@@ -25,6 +25,7 @@ public class TapPositionTracker : MonoBehaviour
 
     private void Start()
     {
+        LoadToCurrentDifference();
         GameplayManager.Instance.ModifyingMeshController.OnTapDown.AddListener(OnTapDown);
 
         _maxLevelIndexToTrack = GameplayManager.Instance.SpikeSphereController.LevelsPerSpikeSphereData;
