@@ -87,7 +87,7 @@ public static class GameScene
         meshController.DangerDetectLayerMask = 1 << ObstacleLayer;
         meshController.ReferencePotLayerMask = 1 << ReferencePotLayer;
         meshController.StrenghtCurve = AnimationCurve.Linear(0f, 0.25f, 1f, 1f);
-        meshController.StrenghtCurveMultiplier = 0.004f;
+        meshController.StrenghtCurveMultiplier = 0.006f;
         ParticleSystem deformParticle = Node("DeformHitParticle", r).AddComponent<ParticleSystem>();
         meshController.DeformHitParticle = deformParticle;
 
