@@ -181,6 +181,9 @@ public static class GameScene
         gameplay.ReferenceMeshFilterList.Add(referenceFilter);
         gameplay.ReferenceMeshCollider = referenceCollider;
         gameplay.ReferenceMeshRenderer = referenceRenderer;
+        //Relative to the starting difference: progress is full when the clay is this close to
+        //the target (a won pot, every ring just inside, is about a quarter of the start)
+        gameplay.MaxDistanceDifference = 0.25f;
         gameplay.UseWall = true;
         gameplay.CurrentMeshWall = wall;
         gameplay.BGLineRenderer = backgroundLine;
