@@ -22,7 +22,7 @@ public static class GameScene
 
     public const float PotRadius = 1f;
     public const float PotHeight = 4f;
-    public const int PotRingCount = 41;
+    public const int PotRingCount = 21;
     public const int PotRingVertexCount = 24;
 
     private static Transform _canvas;

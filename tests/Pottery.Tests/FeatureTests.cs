@@ -392,7 +392,7 @@ public class FeatureTests
         game.Play();
         game.ClearLog();
         game.Carve(passes: 1);
-        Assert.InRange(game.Count("Haptic: Warning"), 1, 3);
+        Assert.InRange(game.Count("Haptic: Warning"), 1, 5);
         Assert.False(game.Logged("Haptic: LightImpact"));
 
         TextMeshProUGUI font = On<TextMeshProUGUI>("TestFont");

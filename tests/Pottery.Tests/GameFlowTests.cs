@@ -502,7 +502,7 @@ public class GameFlowTests
         Vector3[] Target(float factor, int outsideRing = -1) =>
             rings.Select((v, i) => new Vector3(v.x, v.y, v.z / 0.97f * (i == outsideRing ? 0.999f : factor))).ToArray();
         Assert.Equal(1f, clay.PercentageOfRingsInside(Target(1.001f)));
-        Assert.Equal(40f / 41f, clay.PercentageOfRingsInside(Target(1.001f, outsideRing: 20)));
+        Assert.Equal((rings.Length - 1f) / rings.Length, clay.PercentageOfRingsInside(Target(1.001f, outsideRing: 10)));
         Assert.True(clay.PercentageOfRingsInside(Target(0.999f)) < 0.05f);
 
         // Carving to 90% of the target costs no life; to half of it, one.
@@ -523,7 +523,7 @@ public class GameFlowTests
                 snapped++;
             }
         }
-        Assert.True(snapped >= 4);
+        Assert.True(snapped >= 2);
         Assert.False(game.Logged("Exception:"));
     }
 

@@ -173,8 +173,9 @@ public sealed class TestGame : IDisposable
 
     /// <summary>
     ///     Carves as a player does: holds a finger on the right side of the clay (the tutorial
-    ///     ignores the left) just inside the target line and sweeps it up and down the pot, for at
-    ///     most `passes` sweeps or until the level ends, then lifts it.
+    ///     ignores the left) just inside the target line and sweeps it up and down the pot, staying
+    ///     a moment at each end to carve the edge rings, for at most `passes` sweeps or until the
+    ///     level ends, then lifts it.
     /// </summary>
     public void Carve(int passes = 40, float inside = 0.96f)
     {
@@ -183,8 +184,9 @@ public sealed class TestGame : IDisposable
         bool pressed = false;
         for (int pass = 0; pass < passes && CurrentState is GameStateGameplay; pass++)
         {
-            for (float t = 0f; t <= 1f && CurrentState is GameStateGameplay; t += 0.0125f)
+            for (int step = 0; step <= 80 && CurrentState is GameStateGameplay; step++)
             {
+                float t = step / 80f;
                 float y = Mathf.Clamp(top * (pass % 2 == 0 ? t : 1f - t), 0.01f, top - 0.01f);
                 Vector2 point = ScreenPointForWorld(TargetRadiusAt(y) * inside, y);
                 if (!pressed || lives != Gameplay.CurrentLives)
@@ -196,7 +198,7 @@ public sealed class TestGame : IDisposable
                     lives = Gameplay.CurrentLives;
                 }
                 EngineHost.Move(point);
-                Frames(1);
+                Frames(step == 0 || step == 80 ? 20 : 1);
             }
         }
         EngineHost.Release();
