@@ -491,6 +491,28 @@ public class GameFlowTests
     }
 
     [Fact]
+    public void Obstacles_ATurningArcAndAMovingRingCostALifeWhenTheFingerMeetsThem()
+    {
+        // Level 5 of the "arcs" cohort has one arc; the arc and ring meshes are built a frame
+        // after they spawn, and a finger held just outside the clay meets them as they go by.
+        using var game = AtLevel(5, "arcs");
+        game.Play();
+        GameObject arc = Assert.Single(TestGame.Get<ArcSetupableBehaviour>().ArcInstanceList);
+        HoldAt(game, TestGame.ScreenPointForWorld(1.05f, arc.transform.position.y), 900);
+        Assert.Equal(2, Gm.CurrentLives);
+
+        using var again = AtLevel(1, "rings");
+        again.Play();
+        GameObject ring = TestGame.Get<RingSetupableBehaviour>().RingInstanceList.First();
+        float y = ring.transform.position.y;
+        again.Frames(30);
+        Assert.NotEqual(y, ring.transform.position.y);
+        HoldAt(again, TestGame.ScreenPointForWorld(1.05f, y), 900);
+        Assert.Equal(2, Gm.CurrentLives);
+        Assert.Equal(2, game.Count("Did hit spike sphere") + again.Count("Did hit spike sphere"));
+    }
+
+    [Fact]
     public void LivesAndWinCheck_TooDeepLimitSnapBackToTheTargetAndEveryRingInside()
     {
         using var game = AtLevel(1);
