@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Physics, Collider, MeshCollider, Ray, RaycastHit, Plane and LayerMask:
-// ray casts against the triangles of mesh colliders in world space. No rigid bodies, no simulation.
+// sphere casts against the triangles of mesh colliders in world space. No rigid bodies, no simulation.
 using System;
 
 namespace UnityEngine
@@ -123,12 +123,14 @@ namespace UnityEngine
             _max = max;
         }
 
-        // The nearest hit with a triangle (either face) within maxDistance.
-        internal bool Raycast(Ray ray, float maxDistance, out RaycastHit hit)
+        // The first contact of a sphere of the given radius swept along the ray with a triangle
+        // (either face, an edge or a corner) within maxDistance; triangles the sphere already
+        // overlaps at the origin are not detected. distance is how far the centre travelled.
+        internal bool SphereCast(Ray ray, float radius, float maxDistance, out RaycastHit hit)
         {
             hit = default;
             UpdateWorldVertices();
-            if (!HitsBounds(ray, maxDistance))
+            if (!HitsBounds(ray, radius, maxDistance))
             {
                 return false;
             }
@@ -139,7 +141,17 @@ namespace UnityEngine
             Vector3 direction = ray.direction;
             float best = maxDistance;
             bool found = false;
-            Vector3 bestNormal = Vector3.zero;
+            Vector3 bestPoint = Vector3.zero;
+
+            void Consider(float t, Vector3 point)
+            {
+                if (t >= 0f && t <= best)
+                {
+                    best = t;
+                    bestPoint = point;
+                    found = true;
+                }
+            }
 
             for (int i = 0; i + 2 < triangles.Length; i += 3)
             {
@@ -148,57 +160,82 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                // Moller-Trumbore, without culling.
-                Vector3 a = v[i0];
-                Vector3 edge1 = v[i1] - a;
-                Vector3 edge2 = v[i2] - a;
-                Vector3 p = Vector3.Cross(direction, edge2);
-                float det = Vector3.Dot(edge1, p);
-                if (Math.Abs(det) < 1e-9f)
+                Vector3 a = v[i0], b = v[i1], c = v[i2];
+
+                // The face: the centre reaches the plane moved towards the origin by the radius.
+                Vector3 normal = Vector3.Cross(b - a, c - a).normalized;
+                float height = Vector3.Dot(origin - a, normal);
+                if (height < 0f)
                 {
-                    continue;
+                    normal = -normal;
+                    height = -height;
                 }
-                float inverseDet = 1f / det;
-                Vector3 s = origin - a;
-                float u = Vector3.Dot(s, p) * inverseDet;
-                if (u < 0f || u > 1f)
+                float approach = -Vector3.Dot(direction, normal);
+                if (height >= radius && approach > 1e-9f)
                 {
-                    continue;
+                    float t = (height - radius) / approach;
+                    Vector3 contact = origin + direction * t - normal * radius;
+                    if (InTriangle(contact, a, b, c, normal))
+                    {
+                        Consider(t, contact);
+                    }
                 }
-                Vector3 q = Vector3.Cross(s, edge1);
-                float w = Vector3.Dot(direction, q) * inverseDet;
-                if (w < 0f || u + w > 1f)
+
+                // The edges (cylinders) and the corners (spheres).
+                for (int edge = 0; edge < 3; edge++)
                 {
-                    continue;
+                    Vector3 p = edge == 0 ? a : edge == 1 ? b : c;
+                    Vector3 q = edge == 0 ? b : edge == 1 ? c : a;
+                    Vector3 e = q - p;
+                    Vector3 m = origin - p;
+                    float ee = Vector3.Dot(e, e);
+                    float me = Vector3.Dot(m, e);
+                    float de = Vector3.Dot(direction, e);
+                    float qa = ee - de * de;
+                    float qb = ee * Vector3.Dot(m, direction) - me * de;
+                    float qc = ee * (Vector3.Dot(m, m) - radius * radius) - me * me;
+                    float discriminant = qb * qb - qa * qc;
+                    if (qa > 1e-9f && qc > 0f && discriminant >= 0f)
+                    {
+                        float t = (-qb - (float)Math.Sqrt(discriminant)) / qa;
+                        float along = (me + t * de) / ee;
+                        if (along >= 0f && along <= 1f)
+                        {
+                            Consider(t, p + e * along);
+                        }
+                    }
+
+                    float mb = Vector3.Dot(m, direction);
+                    float mc = Vector3.Dot(m, m) - radius * radius;
+                    if (mc > 0f && mb * mb - mc >= 0f)
+                    {
+                        Consider(-mb - (float)Math.Sqrt(mb * mb - mc), p);
+                    }
                 }
-                float t = Vector3.Dot(edge2, q) * inverseDet;
-                if (t < 0f || t > best)
-                {
-                    continue;
-                }
-                best = t;
-                found = true;
-                bestNormal = Vector3.Cross(edge1, edge2);
             }
 
             if (!found)
             {
                 return false;
             }
-            bestNormal = bestNormal.normalized;
-            if (Vector3.Dot(bestNormal, direction) > 0f)
-            {
-                bestNormal = -bestNormal;
-            }
-            hit.point = origin + direction * best;
-            hit.normal = bestNormal;
+            Vector3 centre = origin + direction * best;
+            hit.point = bestPoint;
+            hit.normal = (centre - bestPoint).normalized;
             hit.distance = best;
             hit.collider = this;
             return true;
         }
 
-        // Slab test of the ray segment [0, maxDistance] against the world bounds.
-        private bool HitsBounds(Ray ray, float maxDistance)
+        private static bool InTriangle(Vector3 point, Vector3 a, Vector3 b, Vector3 c, Vector3 normal)
+        {
+            float s0 = Vector3.Dot(Vector3.Cross(b - a, point - a), normal);
+            float s1 = Vector3.Dot(Vector3.Cross(c - b, point - b), normal);
+            float s2 = Vector3.Dot(Vector3.Cross(a - c, point - c), normal);
+            return (s0 >= 0f && s1 >= 0f && s2 >= 0f) || (s0 <= 0f && s1 <= 0f && s2 <= 0f);
+        }
+
+        // Slab test of the ray segment [0, maxDistance] against the world bounds grown by the radius.
+        private bool HitsBounds(Ray ray, float radius, float maxDistance)
         {
             float near = 0f;
             float far = maxDistance;
@@ -208,7 +245,7 @@ namespace UnityEngine
                 float d = axis == 0 ? ray.direction.x : axis == 1 ? ray.direction.y : ray.direction.z;
                 float lo = axis == 0 ? _min.x : axis == 1 ? _min.y : _min.z;
                 float hi = axis == 0 ? _max.x : axis == 1 ? _max.y : _max.z;
-                const float margin = 1e-4f;
+                float margin = radius + 1e-4f;
                 lo -= margin;
                 hi += margin;
                 if (Math.Abs(d) < 1e-12f)
@@ -238,8 +275,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // The radius is ignored: a ray test against enabled MeshColliders on active objects whose
-        // layer is in the mask; the nearest hit within maxDistance.
+        // Sweeps a sphere against enabled MeshColliders on active objects whose layer is in the mask;
+        // the first contact within maxDistance.
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
@@ -249,7 +286,7 @@ namespace UnityEngine
             {
                 if (component is MeshCollider collider && collider.enabled && collider.sharedMesh != null
                     && (layerMask & (1 << collider.gameObject.layer)) != 0
-                    && collider.Raycast(ray, best, out RaycastHit hit))
+                    && collider.SphereCast(ray, radius, best, out RaycastHit hit))
                 {
                     best = hit.distance;
                     hitInfo = hit;

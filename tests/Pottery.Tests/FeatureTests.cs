@@ -53,7 +53,7 @@ public class FeatureTests
         Assert.IsType(item == "Game Won" ? typeof(GameStateLevelWon) : typeof(GameStateGameOver), TestGame.CurrentState);
     }
 
-    // Presses a finger just inside the target line at `from` (fraction of the pot height) and moves it
+    // Presses a finger where it carves just inside the target line at `from` (fraction of the pot height) and moves it
     // up a little every frame, so that it keeps carving fresh clay; the finger stays down.
     static void Stroke(TestGame game, float from, int frames)
     {
@@ -61,7 +61,7 @@ public class FeatureTests
         for (int i = 0; i < frames; i++)
         {
             float y = top * (from + 0.01f * i);
-            Vector2 point = TestGame.ScreenPointForWorld(TestGame.TargetRadiusAt(y) * 0.96f, y);
+            Vector2 point = TestGame.CarvePoint(0.96f, y);
             if (i == 0)
             {
                 EngineHost.Press(point);

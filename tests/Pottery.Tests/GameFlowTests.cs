@@ -30,11 +30,11 @@ public class GameFlowTests
     static float[] Radii(Vector3[] rings) => rings.Select(v => Mathf.Sqrt(v.x * v.x + v.z * v.z)).ToArray();
 
     /// <summary>
-    ///     Holds a finger at world height y, `inside` times the target radius there, for up to
+    ///     Holds a finger where it carves world height y to `inside` times the target radius, for up to
     ///     `frames` frames (less if a life is lost), then lifts it unless told not to.
     /// </summary>
     static void Hold(TestGame game, float y, float inside, int frames, bool lift = true) =>
-        HoldAt(game, TestGame.ScreenPointForWorld(TestGame.TargetRadiusAt(y) * inside, y), frames, lift);
+        HoldAt(game, TestGame.CarvePoint(inside, y), frames, lift);
 
     static void HoldAt(TestGame game, Vector2 pixel, int frames, bool lift = true)
     {
@@ -219,8 +219,8 @@ public class GameFlowTests
         game.Wait(0.5f);
         Assert.Equal(colors.BlinkingDefaultColor, colors.BlinkingTargetCylinderMaterial.color);
 
-        // A finger just outside the clay at the spike's height is hit as the spike turns by.
-        HoldAt(game, TestGame.ScreenPointForWorld(1.05f, spikeY), 900);
+        // A finger 0.15 outside the spike's path (radius 1.3) is hit as the spike turns by.
+        HoldAt(game, TestGame.ScreenPointForWorld(1.45f, spikeY), 900);
         Assert.Equal(1, Gm.CurrentLives);
         Assert.True(game.Logged("Did hit spike sphere"));
         Assert.Equal(2, game.Count("Sound: LifeLost ("));
@@ -491,14 +491,14 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Obstacles_ATurningArcAndAMovingRingCostALifeWhenTheFingerMeetsThem()
+    public void Obstacles_ATurningArcAndAMovingRingCostALifeWhenTheFingerMeetsThemNotBehindTheClay()
     {
         // Level 5 of the "arcs" cohort has one arc; the arc and ring meshes are built a frame
-        // after they spawn, and a finger held just outside the clay meets them as they go by.
+        // after they spawn, and a finger held 0.15 outside their radius (1.1) meets them as they go by.
         using var game = AtLevel(5, "arcs");
         game.Play();
         GameObject arc = Assert.Single(TestGame.Get<ArcSetupableBehaviour>().ArcInstanceList);
-        HoldAt(game, TestGame.ScreenPointForWorld(1.05f, arc.transform.position.y), 900);
+        HoldAt(game, TestGame.ScreenPointForWorld(1.25f, arc.transform.position.y), 900);
         Assert.Equal(2, Gm.CurrentLives);
 
         using var again = AtLevel(1, "rings");
@@ -507,9 +507,23 @@ public class GameFlowTests
         float y = ring.transform.position.y;
         again.Frames(30);
         Assert.NotEqual(y, ring.transform.position.y);
-        HoldAt(again, TestGame.ScreenPointForWorld(1.05f, y), 900);
+        HoldAt(again, TestGame.ScreenPointForWorld(1.25f, y), 900);
         Assert.Equal(2, Gm.CurrentLives);
         Assert.Equal(2, game.Count("Did hit spike sphere") + again.Count("Did hit spike sphere"));
+
+        // A spike held behind the pot, across the finger's line, is not met while the finger carves
+        // the clay in front of it.
+        using var behind = AtLevel(5);
+        behind.Play();
+        GameObject sphere = Assert.Single(Gm.SpikeSphereController.SpikeSphereInstanceList);
+        sphere.GetComponent<ObjectRotatorPhysics>().enabled = false;
+        sphere.transform.rotation = Quaternion.Euler(0f, -131f, 0f);
+        Vector3 spike = sphere.transform.GetChild(0).position;
+        Assert.True(spike.z > 0.7f && spike.x > 0.8f);
+        Hold(behind, spike.y, 0.96f, 240);
+        Assert.Equal(3, Gm.CurrentLives);
+        Assert.True(TestGame.ClayRadii().Min() < 0.9f);
+        Assert.False(behind.Logged("Did hit spike sphere"));
     }
 
     [Fact]

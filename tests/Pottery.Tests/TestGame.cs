@@ -156,6 +156,17 @@ public sealed class TestGame : IDisposable
     }
 
     /// <summary>
+    ///     The screen point where a held finger carves the clay down to `inside` times the target
+    ///     radius at world height y: the clay gives way up to the deform reach from the finger.
+    /// </summary>
+    public static Vector2 CarvePoint(float inside, float y)
+    {
+        MeshController controller = Gameplay.ModifyingMeshController;
+        float reach = controller.DeformRadiusDetection * controller.MeshDeform.RadiusFactor;
+        return ScreenPointForWorld(TargetRadiusAt(y) * inside + reach, y);
+    }
+
+    /// <summary>
     ///     Target radius at world height y, between the target rings.
     /// </summary>
     public static float TargetRadiusAt(float y)
@@ -173,7 +184,7 @@ public sealed class TestGame : IDisposable
 
     /// <summary>
     ///     Carves as a player does: holds a finger on the right side of the clay (the tutorial
-    ///     ignores the left) just inside the target line and sweeps it up and down the pot, staying
+    ///     ignores the left) where it carves just inside the target line and sweeps it up and down the pot, staying
     ///     a moment at each end to carve the edge rings, for at most `passes` sweeps or until the
     ///     level ends, then lifts it.
     /// </summary>
@@ -188,7 +199,7 @@ public sealed class TestGame : IDisposable
             {
                 float t = step / 80f;
                 float y = Mathf.Clamp(top * (pass % 2 == 0 ? t : 1f - t), 0.01f, top - 0.01f);
-                Vector2 point = ScreenPointForWorld(TargetRadiusAt(y) * inside, y);
+                Vector2 point = CarvePoint(inside, y);
                 if (!pressed || lives != Gameplay.CurrentLives)
                 {
                     EngineHost.Release();
