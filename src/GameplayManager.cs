@@ -414,6 +414,7 @@ public class GameplayManager : MonoBehaviour
     public void GameStart()
     {
         OnGameStart.Invoke(CurrentLevelIndex);
+        StopCoroutine("GameplayCheckProgress");
         StartCoroutine("GameplayCheckProgress");
     }
 

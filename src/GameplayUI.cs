@@ -163,7 +163,7 @@ public class GameplayUI : MonoBehaviour
 
         // Reading MaxScore here and also subscribing to OnMaxScoreChanged shows the loaded best
         // score whichever Start runs first, this one or ScoreManager's.
-        HighScoreMenuText.text = ScoreManager.Instance.MaxScore.ToString();
+        OnMaxScoreChanged(ScoreManager.Instance.MaxScore);
 
         ScoreManager.Instance.OnDisplayScoreChanged.AddListener(OnDisplayScoreChanged);
         ScoreManager.Instance.OnMaxScoreChanged.AddListener(OnMaxScoreChanged);

@@ -57,10 +57,9 @@ public class PotteryModelData : ScriptableObject
         //Each curve will have a specific middle point
         var curveGenerationParameters = CurveGenerationParametersList[UnityEngine.Random.Range(0, CurveGenerationParametersList.Count)];
         int possibilities = curveGenerationParameters.MaxMiddlePointCount - curveGenerationParameters.MinMiddlePointCount + 1;
-        int even = PresampledCurveCount / possibilities;
         for (int i = 0; i < PresampledCurveCount; i++)
         {
-            var min = curveGenerationParameters.MinMiddlePointCount + i / even;
+            var min = curveGenerationParameters.MinMiddlePointCount + i * possibilities / PresampledCurveCount;
             Debug.Log($"Min [{i}] = {min}");
             PresampledCurvesList.Add(curveGenerationParameters.GenerateCurve(min, min));
         }

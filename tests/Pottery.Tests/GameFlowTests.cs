@@ -134,6 +134,8 @@ public class GameFlowTests
         Assert.Equal(1, game.Count("No cross-promo campaign to show"));
         FakeEnd(game, win: false);
         Assert.Equal(2, game.Count("No cross-promo campaign to show"));
+        Assert.Equal("120", TestGame.Text("HighScoreGameOver"));
+        Assert.Equal("120", GameplayUI.Instance.HighScoreGameWon.text);
         Assert.False(game.Logged("Exception:"));
     }
 
@@ -429,6 +431,13 @@ public class GameFlowTests
         Assert.IsType<GameStateMenu>(TestGame.CurrentState);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(Shown("ReferencePot"));
+
+        // Played again from the menu, the level is won once.
+        game.Play();
+        game.Carve();
+        Assert.IsType<GameStateLevelWon>(TestGame.CurrentState);
+        Assert.Equal(1, game.Count("Game finished: won True"));
+        Assert.Equal(1, game.Count("Sound: GameWon"));
         Assert.False(game.Logged("Exception:"));
     }
 
