@@ -462,6 +462,7 @@ public static class GameScene
         floatProperty.Slider = NewSlider("FloatPropertySlider", floatProperty.transform, 0f, 10f);
         floatProperty.ResetButton = NewButton("FloatPropertyResetButton", floatProperty.transform, "Reset");
         floatProperty.ValueText = Label("FloatPropertyValue", floatProperty.transform, "");
+        floatProperty.Apply(5f, 5f);
 
         logic.transform.SetAsLastSibling();
         root.SetActive(true);

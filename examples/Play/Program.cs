@@ -127,14 +127,44 @@ public static class Program
     }
 
     /// <summary>
+    ///     Every GameObject of the scene, inactive ones too, the active ones first, as the editor's
+    ///     hierarchy holds them.
+    /// </summary>
+    static GameObject[] AllObjects()
+    {
+        var all = new System.Collections.Generic.List<GameObject>();
+        void Add(Transform t)
+        {
+            all.Add(t.gameObject);
+            for (int i = 0; i < t.childCount; i++)
+            {
+                Add(t.GetChild(i));
+            }
+        }
+        foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
+        {
+            Add(root);
+        }
+        return all.OrderBy(g => !g.activeInHierarchy).ToArray();
+    }
+
+    /// <summary>
+    ///     The components of the named GameObject (inactive too), or else the Resources asset at
+    ///     that path, as the editor's inspector reaches them.
+    /// </summary>
+    static object[] Targets(string name)
+    {
+        GameObject go = AllObjects().FirstOrDefault(g => g.name == name);
+        return go != null ? go.GetComponents<Component>() : new object[] { Resources.Load(name) };
+    }
+
+    /// <summary>
     ///     Runs a [ContextMenu] item of a component on the named GameObject, or of the Resources
     ///     asset at that path, as the editor does.
     /// </summary>
     static void RunContextMenu(string name, string item)
     {
-        GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
-        object[] targets = go != null ? go.GetComponents<Component>() : new object[] { Resources.Load(name) };
-        foreach (object target in targets.Where(t => t != null))
+        foreach (object target in Targets(name).Where(t => t != null))
         {
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
@@ -150,13 +180,13 @@ public static class Program
     }
 
     /// <summary>
-    ///     Sets an inspector field (or a property such as InputField.text): "set NAME Component.Field VALUE".
+    ///     Sets an inspector field (or a property such as InputField.text) of a component or a
+    ///     Resources asset: "set NAME Component.Field VALUE".
     /// </summary>
     static void SetField(string name, string componentAndField, string value)
     {
         string[] parts = componentAndField.Split('.');
-        GameObject go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).First(g => g.name == name);
-        Component component = go.GetComponents<Component>().First(c => c.GetType().Name == parts[0]);
+        object component = Targets(name).First(c => c != null && c.GetType().Name == parts[0]);
         FieldInfo field = component.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         PropertyInfo property = field == null ? component.GetType().GetProperty(parts[1]) : null;
         Type type = field != null ? field.FieldType : property.PropertyType;
@@ -172,8 +202,9 @@ public static class Program
     }
 
     /// <summary>
-    ///     Prints the screen: the game state, every UI element shown, and the clay and target pot
-    ///     outlines as ring radii from the bottom up.
+    ///     Prints the screen: the game state, every UI element shown, the obstacles, the level's
+    ///     normal and bonus objects, the colours of the background and the pots, and the clay and
+    ///     target pot outlines as ring radii from the bottom up.
     /// </summary>
     static void Show()
     {
@@ -192,7 +223,20 @@ public static class Program
                 Console.WriteLine("  " + t.gameObject.name + ": " + description);
             }
         }
+        foreach (MeshCollider obstacle in UnityEngine.Object.FindObjectsOfType<MeshCollider>().Where(c => c.gameObject.layer == GameScene.ObstacleLayer && c.sharedMesh != null))
+        {
+            Vector3[] vertices = obstacle.sharedMesh.vertices;
+            Vector3 centre = vertices.Aggregate(Vector3.zero, (sum, v) => sum + obstacle.transform.TransformPoint(v)) * (1f / vertices.Length);
+            Vector3 pixel = Camera.main.WorldToScreenPoint(centre);
+            string side = Mathf.Sqrt(centre.x * centre.x + centre.z * centre.z) < 0.5f ? "around the pot" : centre.z < 0f ? "in front of the pot" : "behind the pot";
+            Console.WriteLine("Obstacle: " + obstacle.name.Replace("(Clone)", "") + " at pixel " + pixel.x.ToString("0", Invariant) + " " + pixel.y.ToString("0", Invariant) + ", " + side);
+        }
         GameplayManager gameplay = GameplayManager.Instance;
+        Console.WriteLine("Level objects: " + string.Join(", ", gameplay.NormalLevelObjects.Concat(gameplay.BonusLevelObjects).Select(g => g.name + (g.activeSelf ? " on" : " off"))));
+        ColorRuntimeManager colors = ColorRuntimeManager.Instance;
+        Console.WriteLine("Colours: camera background #" + ColorUtility.ToHtmlStringRGB(Camera.main.backgroundColor) + "; clay " + Colour(colors.PotteryMaterial)
+            + "; target " + Colour(colors.PotteryReferenceMaterial) + ", front " + Colour(colors.FrontPotReferenceMaterial)
+            + "; target cylinder " + Colour(colors.BlinkingTargetCylinderMaterial) + "; wheel " + Colour(colors.PotteryWheelMaterial));
         if (gameplay.ModifyingMeshController.MeshDeform.DidInit)
         {
             Console.WriteLine("Clay:   " + Outline(gameplay.ModifyingMeshController.MeshDeform.GetRingVertices()));
@@ -233,6 +277,18 @@ public static class Program
             return "image #" + ColorUtility.ToHtmlStringRGB(image.color) + (image.sprite != null ? " " + image.sprite.name : "");
         }
         return null;
+    }
+
+    // A material's colour, and the bottom and top of the gradient texture the palette multiplies it by.
+    static string Colour(Material material)
+    {
+        string colour = "#" + ColorUtility.ToHtmlStringRGB(material.color);
+        if (!(material.GetTexture("_ColorMultiplyTexture") is Texture2D multiply))
+        {
+            return colour;
+        }
+        Color[] pixels = multiply.GetPixels();
+        return colour + " times #" + ColorUtility.ToHtmlStringRGB(pixels[0]) + " (bottom) to #" + ColorUtility.ToHtmlStringRGB(pixels[pixels.Length - 1]) + " (top)";
     }
 
     static string Outline(Vector3[] ringVertices)

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's AudioSource and AudioClip: no sound is output; a source keeps its
-// settings and play state, and PlayOneShot logs the sound a device would play.
+// settings and play state; PlayOneShot logs the sound a device would play, and Play, Pause, UnPause
+// and Stop log the source's clip starting, pausing, going on or stopping.
 using System.Globalization;
 
 namespace UnityEngine
@@ -64,6 +65,7 @@ namespace UnityEngine
             }
             _playing = true;
             _paused = false;
+            LogSource("plays");
         }
 
         public void Pause()
@@ -72,17 +74,27 @@ namespace UnityEngine
             {
                 _paused = true;
             }
+            LogSource("pauses");
         }
 
         public void UnPause()
         {
             _paused = false;
+            LogSource("goes on");
         }
 
         public void Stop()
         {
             _playing = false;
             _paused = false;
+            LogSource("stops");
+        }
+
+        private void LogSource(string change)
+        {
+            string name = m_Clip != null ? m_Clip.name : "no clip";
+            Debug.Log("Sound: " + name + " " + change + " (volume " + m_Volume.ToString("0.00", CultureInfo.InvariantCulture)
+                + ", pitch " + m_Pitch.ToString("0.00", CultureInfo.InvariantCulture) + ")");
         }
 
         public void PlayOneShot(AudioClip clip)

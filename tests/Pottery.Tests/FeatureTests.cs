@@ -201,7 +201,7 @@ public class FeatureTests
         Assert.Equal("Gardez le doigt sur l'argile", TestGame.Text("GameplayHint"));
         game.Click("PauseButton");
         TextMeshProUGUI keyHint = On<TextMeshProUGUI>("KeyHint");
-        Assert.Equal("Appuyez sur P pour la pause", keyHint.text);
+        Assert.Equal("Reprendre ramène au pot", keyHint.text);
         Assert.Equal("LatinFontAlt", keyHint.font.name);
         keyHint.GetComponent<LocalizationInputKeyUITextAssign>().SetRawValueExplicit("P");
         Assert.Equal("InputKeyFont", keyHint.font.name);
@@ -548,6 +548,8 @@ public class FeatureTests
         Transform preview = TestGame.Find("CustomGradientLRDisplay").transform;
         Assert.Equal(3, preview.childCount);
         Assert.Equal(gradients[2].Evaluate(0f), preview.GetChild(2).GetComponent<LineRenderer>().colorGradient.Evaluate(0f));
+        LineRenderer twoKeys = preview.GetChild(0).GetComponent<LineRenderer>();
+        Assert.Equal(new[] { new Vector3(0f, -0.5f, 0f), new Vector3(0f, 0.5f, 0f) }, new[] { twoKeys.GetPosition(0), twoKeys.GetPosition(1) });
         Assert.Equal(Color.black, Camera.main.backgroundColor);
         Assert.Equal(1.5f, Camera.main.orthographicSize);
         CustomGradientLRDisplay.Instance.ClearPreview();
