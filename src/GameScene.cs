@@ -12,6 +12,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class GameScene
@@ -246,6 +247,7 @@ public static class GameScene
         //Game logic and its states, with their panels
         _canvas = Node("Canvas", r, true).transform;
         _canvas.gameObject.AddComponent<Canvas>();
+        Node("EventSystem", r).AddComponent<EventSystem>();
         GameLogic logic = Node("GameLogic", r).AddComponent<GameLogic>();
         GameStateMenu menu = AddState<GameStateMenu>(logic, "Menu");
         GameStateSetup setup = AddState<GameStateSetup>(logic, null);
@@ -450,14 +452,18 @@ public static class GameScene
         TestGAEvents testGA = Node("TestGA", tests, true).AddComponent<TestGAEvents>();
         testGA.LevelSlider = NewSlider("GALevelSlider", testGA.transform, 1f, 100f);
         NewButton("GALevelFailButton", testGA.transform, "Level fail").onClick.AddListener(testGA.LogLevelFail);
-        ColorInputField colorInput = Node("ColorInput", tests, true).AddComponent<ColorInputField>();
-        colorInput.InputField = Node("ColorInputField", colorInput.transform, true).AddComponent<InputField>();
-        colorInput.InputFieldBGImage = NewImage("ColorInputBG", colorInput.transform, Color.white);
-        colorInput.ImageToColor = NewImage("ColorPreview", colorInput.transform, Color.white);
-        IntInputField intInput = Node("IntInput", tests, true).AddComponent<IntInputField>();
-        intInput.InputField = Node("IntInputField", intInput.transform, true).AddComponent<InputField>();
-        intInput.InputFieldBGImage = NewImage("IntInputBG", intInput.transform, Color.white);
-        intInput.TextToPreview = Label("IntPreview", intInput.transform, "");
+        Transform colorRoot = Node("ColorInput", tests, true).transform;
+        InputField colorField = Node("ColorInputField", colorRoot, true).AddComponent<InputField>();
+        ColorInputField colorInput = colorField.gameObject.AddComponent<ColorInputField>();
+        colorInput.InputField = colorField;
+        colorInput.InputFieldBGImage = NewImage("ColorInputBG", colorRoot, Color.white);
+        colorInput.ImageToColor = NewImage("ColorPreview", colorRoot, Color.white);
+        Transform intRoot = Node("IntInput", tests, true).transform;
+        InputField intField = Node("IntInputField", intRoot, true).AddComponent<InputField>();
+        IntInputField intInput = intField.gameObject.AddComponent<IntInputField>();
+        intInput.InputField = intField;
+        intInput.InputFieldBGImage = NewImage("IntInputBG", intRoot, Color.white);
+        intInput.TextToPreview = Label("IntPreview", intRoot, "");
         FloatSliderProperty floatProperty = Node("FloatProperty", tests, true).AddComponent<FloatSliderProperty>();
         floatProperty.Slider = NewSlider("FloatPropertySlider", floatProperty.transform, 0f, 10f);
         floatProperty.ResetButton = NewButton("FloatPropertyResetButton", floatProperty.transform, "Reset");

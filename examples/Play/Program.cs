@@ -72,6 +72,7 @@ public static class Program
                     Console.WriteLine(words[1] + " is not interactable");
                     return;
                 }
+                UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(button.gameObject);
                 button.onClick.Invoke();
                 break;
             case "slider":
@@ -187,6 +188,10 @@ public static class Program
     {
         string[] parts = componentAndField.Split('.');
         object component = Targets(name).First(c => c != null && c.GetType().Name == parts[0]);
+        if (component is InputField input)
+        {
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(input.gameObject);
+        }
         FieldInfo field = component.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         PropertyInfo property = field == null ? component.GetType().GetProperty(parts[1]) : null;
         Type type = field != null ? field.FieldType : property.PropertyType;

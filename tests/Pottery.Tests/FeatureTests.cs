@@ -11,6 +11,7 @@ using Dalmevan.Sauce.Internal.Analytics.Trackers;
 using MoreMountains.NiceVibrations;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
@@ -415,24 +416,29 @@ public class FeatureTests
         Assert.True(game.Logged("Error: EXO_FB not added to debug symbols") && game.Logged("Error: EXO_GA not added to debug symbols"));
         Assert.False(game.Logged("Tracker event") || game.Logged("Exception"));
 
-        ColorInputField color = On<ColorInputField>("ColorInput");
+        // An invalid entry is put back when another element is selected; a valid one stays.
+        ColorInputField color = On<ColorInputField>("ColorInputField");
+        IntInputField number = On<IntInputField>("IntInputField");
+        EventSystem.current.SetSelectedGameObject(color.gameObject);
         color.InputField.text = "FF0000";
         Assert.Equal(Color.red, color.ImageToColor.color);
         Assert.Equal(color.OkColor, color.InputFieldBGImage.color);
         color.InputField.text = "XYZ";
         Assert.Equal(color.NotOkColor, color.InputFieldBGImage.color);
-        color.OnDeselect(null);
+        EventSystem.current.SetSelectedGameObject(number.gameObject);
         Assert.Equal("FF0000", color.InputField.text);
         Assert.Equal(color.OkColor, color.InputFieldBGImage.color);
 
-        IntInputField number = On<IntInputField>("IntInput");
         number.InputField.text = "42";
         Assert.Equal("42", TestGame.Text("IntPreview"));
+        EventSystem.current.SetSelectedGameObject(color.gameObject);
+        EventSystem.current.SetSelectedGameObject(number.gameObject);
         number.InputField.text = "0";
         Assert.Equal(number.NotOkColor, number.InputFieldBGImage.color);
-        number.OnDeselect(null);
+        EventSystem.current.SetSelectedGameObject(TestGame.Find("FloatPropertyResetButton"));
         Assert.Equal("42", number.InputField.text);
         Assert.Equal(number.OkColor, number.InputFieldBGImage.color);
+        Assert.Equal("FF0000", color.InputField.text);
 
         FloatSliderProperty property = On<FloatSliderProperty>("FloatProperty");
         property.Apply(2f, 5f);
