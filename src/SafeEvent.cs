@@ -1,9 +1,11 @@
+/*
+ * The game's event without argument. A listener is kept once however often it is added.
+ * Invoke calls the listeners present when it starts, skipping those removed meanwhile, so a
+ * listener may add or remove listeners, or invoke this event again, while it runs.
+ */
 using System;
 using System.Collections.Generic;
 
-// The game's event without argument. A listener is kept once however often it is added.
-// Invoke calls the listeners present when it starts, skipping those removed meanwhile, so a
-// listener may add or remove listeners, or invoke this event again, while it runs.
 public class SafeEvent
 {
     private readonly List<Action> _listeners = new List<Action>();

@@ -1,7 +1,9 @@
+/*
+ * The game's event with one argument; same rules as SafeEvent.
+ */
 using System;
 using System.Collections.Generic;
 
-// The game's event with one argument; same rules as SafeEvent.
 public class SafeEvent<T>
 {
     private readonly List<Action<T>> _listeners = new List<Action<T>>();

@@ -1,7 +1,9 @@
+/*
+ * The game's event with two arguments; same rules as SafeEvent.
+ */
 using System;
 using System.Collections.Generic;
 
-// The game's event with two arguments; same rules as SafeEvent.
 public class SafeEvent<T1, T2>
 {
     private readonly List<Action<T1, T2>> _listeners = new List<Action<T1, T2>>();

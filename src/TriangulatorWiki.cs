@@ -1,9 +1,11 @@
+/*
+ * Ear clipping of a simple polygon given in either winding. Triangulate returns indices into the
+ * points, three a triangle, n - 2 triangles for n points, each clockwise in the xy plane (its front
+ * faces -z, towards the camera).
+ */
 using System.Collections.Generic;
 using UnityEngine;
 
-// Ear clipping of a simple polygon given in either winding. Triangulate returns indices into the
-// points, three a triangle, n - 2 triangles for n points, each clockwise in the xy plane (its front
-// faces -z, towards the camera).
 public class TriangulatorWiki
 {
     private const float Epsilon = 1e-9f;

@@ -54,8 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => _keys.Length;
-
         // Adds a key with smooth tangents; -1 (nothing added) if a key already exists at that time.
         public int AddKey(float time, float value)
         {
@@ -164,11 +162,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, 0f),
                 new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
     }
 }

@@ -2,21 +2,14 @@
 // a text asset holds the text of a Resources .txt file).
 namespace UnityEngine
 {
+    // Unity creates sprites through the importer or Sprite.Create; here Resources makes them.
     public sealed class Sprite : Object
     {
-        // Stand-in: Unity creates sprites through the importer or Sprite.Create.
-        public Sprite()
-        {
-        }
     }
 
     public class TextAsset : Object
     {
         private readonly string _text;
-
-        public TextAsset() : this(string.Empty)
-        {
-        }
 
         public TextAsset(string text)
         {

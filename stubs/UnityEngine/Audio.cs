@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's AudioSource and AudioClip: no sound is output; a source keeps its
-// settings and play state; PlayOneShot logs the sound a device would play, and Play, Pause, UnPause
-// and Stop log the source's clip starting, pausing, going on or stopping.
+// settings and play state; PlayOneShot logs the sound a device would play, and Play, Pause and
+// UnPause log the source's clip starting, pausing or going on.
 using System.Globalization;
 
 namespace UnityEngine
@@ -23,7 +23,6 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private AudioClip m_Clip;
-        [SerializeField] private bool m_Loop;
         private bool _playing;
         private bool _paused;
 
@@ -43,12 +42,6 @@ namespace UnityEngine
         {
             get { return m_Clip; }
             set { m_Clip = value; }
-        }
-
-        public bool loop
-        {
-            get { return m_Loop; }
-            set { m_Loop = value; }
         }
 
         // No time passes for a clip here: a source plays until it is paused or stopped.
@@ -83,23 +76,11 @@ namespace UnityEngine
             LogSource("goes on");
         }
 
-        public void Stop()
-        {
-            _playing = false;
-            _paused = false;
-            LogSource("stops");
-        }
-
         private void LogSource(string change)
         {
             string name = m_Clip != null ? m_Clip.name : "no clip";
             Debug.Log("Sound: " + name + " " + change + " (volume " + m_Volume.ToString("0.00", CultureInfo.InvariantCulture)
                 + ", pitch " + m_Pitch.ToString("0.00", CultureInfo.InvariantCulture) + ")");
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -23,30 +23,12 @@ namespace UnityEngine.Events
             }
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            Listeners.RemoveAll(d => d.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
-        // Calls the listeners present when Invoke starts; one removed meanwhile is skipped.
+        // Calls the listeners present when Invoke starts.
         protected void InvokeCalls(Action<Delegate> call)
         {
-            if (Listeners.Count == 0)
+            foreach (Delegate listener in Listeners.ToArray())
             {
-                return;
-            }
-            Delegate[] snapshot = Listeners.ToArray();
-            for (int i = 0; i < snapshot.Length; i++)
-            {
-                if (Listeners.Contains(snapshot[i]))
-                {
-                    call(snapshot[i]);
-                }
+                call(listener);
             }
         }
 
@@ -64,11 +46,6 @@ namespace UnityEngine.Events
             AddCall(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveCall(call);
-        }
-
         public void Invoke()
         {
             InvokeCalls(d => ((UnityAction)d)());
@@ -81,11 +58,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveCall(call);
         }
 
         public void Invoke(T0 arg0)

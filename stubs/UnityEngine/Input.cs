@@ -26,7 +26,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; internal set; }
 
-        public static bool GetMouseButton(int button) => button == 0 && buttonHeld;
         public static bool GetMouseButtonDown(int button) => button == 0 && buttonDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && buttonUp;
 

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Mesh and MeshFilter: vertex data only (nothing is drawn). As in Unity,
 // the array properties hand out and take copies.
-using System;
 
 namespace UnityEngine
 {

@@ -1,11 +1,10 @@
-// Stand-in for UnityEngine's ParticleSystem: no particles; it keeps its play state and the main
-// module's start colour (MainModule, MinMaxGradient).
+// Stand-in for UnityEngine's ParticleSystem: no particles (Play and Stop do nothing); it keeps the
+// main module's start colour (MainModule, MinMaxGradient).
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
         [SerializeField] private MinMaxGradient m_StartColor = new MinMaxGradient(Color.white);
-        private bool _playing;
 
         public struct MinMaxGradient
         {
@@ -50,43 +49,13 @@ namespace UnityEngine
             get { return new MainModule(this); }
         }
 
-        public bool isPlaying
-        {
-            get { return _playing; }
-        }
-
+        // No particles are simulated here.
         public void Play(bool withChildren = true)
         {
-            SetPlaying(true, withChildren);
         }
 
         public void Stop(bool withChildren = true)
         {
-            SetPlaying(false, withChildren);
-        }
-
-        private void SetPlaying(bool playing, bool withChildren)
-        {
-            _playing = playing;
-            if (withChildren)
-            {
-                SetPlayingBelow(transform, playing);
-            }
-        }
-
-        // Every particle system below, children of children too.
-        private static void SetPlayingBelow(Transform parent, bool playing)
-        {
-            for (int i = 0; i < parent.childCount; i++)
-            {
-                Transform child = parent.GetChild(i);
-                ParticleSystem system = child.GetComponent<ParticleSystem>();
-                if (system != null)
-                {
-                    system._playing = playing;
-                }
-                SetPlayingBelow(child, playing);
-            }
         }
     }
 }

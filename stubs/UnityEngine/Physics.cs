@@ -57,9 +57,6 @@ namespace UnityEngine
             _distance = -Vector3.Dot(_normal, a);
         }
 
-        public Vector3 normal => _normal;
-        public float distance => _distance;
-
         // enter: the distance along the ray to the plane; false (enter 0) when parallel, false with
         // a negative enter when the plane is behind the origin.
         public bool Raycast(Ray ray, out float enter)

@@ -88,18 +88,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Entries.Clear();
-            Write();
-        }
-
-        // Everything is already written through.
-        public static void Save()
-        {
-            Write();
-        }
-
         private static void Set(string key, Kind kind, object value)
         {
             Entries[key] = new Entry { Kind = kind, Value = value };

@@ -108,53 +108,6 @@ namespace UnityEngine
             return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        // Euler angles in degrees, each in [0, 360), such that Euler(eulerAngles) == this.
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Vector3 r = this * Vector3.right;
-                Vector3 u = this * Vector3.up;
-                Vector3 f = this * Vector3.forward;
-                // Matrix R = Ry * Rx * Rz: m12 = -sin(x), m02 = sin(y)cos(x), m22 = cos(y)cos(x),
-                // m10 = cos(x)sin(z), m11 = cos(x)cos(z).
-                float m12 = f.y, m02 = f.x, m22 = f.z, m10 = r.y, m11 = u.y, m00 = r.x, m20 = r.z;
-                double ex = Math.Asin(Math.Clamp(-m12, -1f, 1f));
-                double ey;
-                double ez;
-                if (Math.Abs(m12) < 0.999999f)
-                {
-                    ey = Math.Atan2(m02, m22);
-                    ez = Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ey = Math.Atan2(-m20, m00);
-                    ez = 0.0;
-                }
-                return new Vector3(Wrap360(ex), Wrap360(ey), Wrap360(ez));
-            }
-            set
-            {
-                this = Euler(value);
-            }
-        }
-
-        private static float Wrap360(double radians)
-        {
-            float deg = (float)(radians * 180.0 / Math.PI);
-            deg %= 360f;
-            if (deg < 0f)
-            {
-                deg += 360f;
-            }
-            if (deg >= 360f)
-            {
-                deg -= 360f;
-            }
-            return deg;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -176,10 +129,8 @@ namespace UnityEngine
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
         // As Unity: equal when they describe (almost) the same rotation.
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+        public static bool operator ==(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f;
         public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);

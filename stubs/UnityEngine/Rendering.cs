@@ -32,10 +32,6 @@ namespace UnityEngine
         private Color _color = Color.white;
         private readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 
-        internal Material()
-        {
-        }
-
         public Material(Shader shader)
         {
             _shader = shader;
@@ -51,12 +47,6 @@ namespace UnityEngine
             {
                 _textures[pair.Key] = pair.Value;
             }
-        }
-
-        public Shader shader
-        {
-            get { return _shader; }
-            set { _shader = value; }
         }
 
         public Color color
@@ -94,13 +84,6 @@ namespace UnityEngine
         }
 
         public Material sharedMaterial
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
-        }
-
-        // No per-renderer instance is made here: this is the shared material.
-        public Material material
         {
             get { return m_Material; }
             set { m_Material = value; }

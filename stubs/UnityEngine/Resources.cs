@@ -7,11 +7,10 @@
 // {"keys":[...]}; Gradient {"mode":..,"colorKeys":[..],"alphaKeys":[..]}; arrays, List<T> and
 // ReorderableArray<T> as arrays; [Serializable] classes as objects; a UnityEngine.Object field as
 // null, a Resources path string, or an inline object (with "$type", or of the field's type); a
-// GameObject as {"name":..,"layer":..,"active":..,"components":[{"$type":..,..}],"children":[..]},
+// GameObject as {"name":..,"components":[{"$type":..,..}]},
 // built under one hidden inactive holder. Errors are logged with the file and field, and reading
 // goes on.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -257,25 +256,11 @@ namespace UnityEngine
                         case "$type":
                         case "name":
                             break;
-                        case "layer":
-                            go.layer = (int)ReadValue(property.Value, typeof(int), here + ".layer");
-                            break;
-                        case "active":
-                            go.SetActive((bool)ReadValue(property.Value, typeof(bool), here + ".active"));
-                            break;
                         case "components":
                             AddComponents(go, property.Value, here);
                             break;
-                        case "children":
-                            RequireKind(property.Value, JsonValueKind.Array, "an array of GameObjects");
-                            foreach (JsonElement child in property.Value.EnumerateArray())
-                            {
-                                RequireKind(child, JsonValueKind.Object, "a GameObject object");
-                                BuildGameObject(child, here, go.transform, null);
-                            }
-                            break;
                         default:
-                            throw new AssetFormatException("unknown GameObject property \"" + property.Name + "\" (name, layer, active, components, children)");
+                            throw new AssetFormatException("unknown GameObject property \"" + property.Name + "\" (name, components)");
                     }
                 }
                 catch (AssetFormatException e)
@@ -417,7 +402,7 @@ namespace UnityEngine
                 }
                 throw new AssetFormatException("expected a one-character string, found " + Describe(json));
             }
-            if (type.IsPrimitive || type == typeof(decimal))
+            if (type.IsPrimitive)
             {
                 return ReadNumber(json, type);
             }
@@ -517,26 +502,8 @@ namespace UnityEngine
                 {
                     case TypeCode.Single:
                         return json.GetSingle();
-                    case TypeCode.Double:
-                        return json.GetDouble();
-                    case TypeCode.Decimal:
-                        return json.GetDecimal();
                     case TypeCode.Int32:
                         return json.GetInt32();
-                    case TypeCode.Int64:
-                        return json.GetInt64();
-                    case TypeCode.Int16:
-                        return json.GetInt16();
-                    case TypeCode.UInt32:
-                        return json.GetUInt32();
-                    case TypeCode.UInt64:
-                        return json.GetUInt64();
-                    case TypeCode.UInt16:
-                        return json.GetUInt16();
-                    case TypeCode.Byte:
-                        return json.GetByte();
-                    case TypeCode.SByte:
-                        return json.GetSByte();
                 }
             }
             catch (FormatException)

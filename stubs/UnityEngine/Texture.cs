@@ -21,8 +21,6 @@ namespace UnityEngine
 
     public abstract class Texture : Object
     {
-        public abstract int width { get; }
-        public abstract int height { get; }
         public TextureWrapMode wrapMode { get; set; }
     }
 
@@ -33,15 +31,6 @@ namespace UnityEngine
         private readonly TextureFormat _format;
         // Row by row from the bottom-left pixel, as Unity's GetPixels/SetPixels.
         private readonly Color[] _pixels;
-
-        // A blank 1 x 1 placeholder (Resources inline assets).
-        internal Texture2D() : this(1, 1)
-        {
-        }
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
         {
@@ -57,16 +46,6 @@ namespace UnityEngine
             _height = height;
             _format = textureFormat;
             _pixels = new Color[width * height];
-        }
-
-        public override int width
-        {
-            get { return _width; }
-        }
-
-        public override int height
-        {
-            get { return _height; }
         }
 
         public void SetPixels(Color[] colors)

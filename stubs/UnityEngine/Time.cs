@@ -5,13 +5,10 @@ namespace UnityEngine
     {
         // Accumulated in double; the public values are floats as in Unity.
         internal static double timeD;
-        internal static double unscaledTimeD;
         internal static double realtimeD;
 
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time => (float)timeD;
-        public static float unscaledTime => (float)unscaledTimeD;
         public static float realtimeSinceStartup => (float)realtimeD;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
@@ -19,20 +16,16 @@ namespace UnityEngine
         internal static void Advance(float seconds)
         {
             frameCount++;
-            unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
             timeD += deltaTime;
-            unscaledTimeD += seconds;
             realtimeD += seconds;
         }
 
         internal static void Reset()
         {
             timeD = 0;
-            unscaledTimeD = 0;
             realtimeD = 0;
             deltaTime = 0f;
-            unscaledDeltaTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }

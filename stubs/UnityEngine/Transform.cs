@@ -69,11 +69,6 @@ namespace UnityEngine
             return localToWorldMatrix.MultiplyPoint3x4(position);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 position)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(position);
-        }
-
         // Turns the forward axis towards the point, keeping world up as up.
         public void LookAt(Vector3 worldPosition)
         {
@@ -107,11 +102,6 @@ namespace UnityEngine
                 parentRef.children.Remove(this);
                 parentRef.children.Add(this);
             }
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         public void SetParent(Transform parent, bool worldPositionStays)

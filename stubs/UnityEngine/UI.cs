@@ -159,17 +159,13 @@ namespace UnityEngine.UI
             None,
             Integer,
             Decimal,
-            Alphanumeric,
-            Name,
-            EmailAddress
+            Alphanumeric
         }
 
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
         {
         }
-
-        private const string EmailSpecialCharacters = "!#$%&'*+-/=?^_`{|}~";
 
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
@@ -233,27 +229,6 @@ namespace UnityEngine.UI
                     return '\0';
                 case CharacterValidation.Alphanumeric:
                     if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-                        return ch;
-                    return '\0';
-                case CharacterValidation.Name:
-                {
-                    // Words start with a capital, other letters are lower case; single spaces
-                    // and apostrophes between words.
-                    char last = pos > 0 ? text[pos - 1] : ' ';
-                    if (char.IsLetter(ch))
-                        return last == ' ' ? char.ToUpperInvariant(ch) : char.ToLowerInvariant(ch);
-                    if ((ch == ' ' || ch == '\'') && pos > 0 && last != ' ' && last != '\'')
-                        return ch;
-                    return '\0';
-                }
-                case CharacterValidation.EmailAddress:
-                    if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-                        return ch;
-                    if (ch == '@' && pos > 0 && text.IndexOf('@') == -1)
-                        return ch;
-                    if (EmailSpecialCharacters.IndexOf(ch) != -1)
-                        return ch;
-                    if (ch == '.' && pos > 0 && text[pos - 1] != '.' && text[pos - 1] != '@')
                         return ch;
                     return '\0';
                 default:

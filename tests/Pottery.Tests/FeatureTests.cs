@@ -87,7 +87,7 @@ public class FeatureTests
         return $"{p.x:F4} {p.y:F4} {p.z:F4}" + (withRotation ? " " + o.transform.rotation : "");
     }));
 
-    static float DegreesBetween(Quaternion a, Quaternion b) => 2f * (float)Math.Acos(Math.Min(1f, Math.Abs(Quaternion.Dot(a, b)))) * Mathf.Rad2Deg;
+    static float DegreesBetween(Quaternion a, Quaternion b) => 2f * (float)Math.Acos(Math.Min(1f, Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w))) * Mathf.Rad2Deg;
 
     // ---- A. One test a job ----
 
