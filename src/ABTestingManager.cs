@@ -152,17 +152,24 @@ public class ABTestingManager : MonoBehaviour
                     ResetSetList();
                 }
                 var newSetIndex = Random.Range(0, SetList.Count);
-                index = SetList[newSetIndex].List[currentLevelIndex % data.SetupableBehaviourList.Count];
+                // The set orders four behaviours: with fewer, those past the count are left out;
+                // with more, the extra ones follow in order.
+                var order = SetList[newSetIndex].List.FindAll(v => v <= data.SetupableBehaviourList.Count);
+                for (int i = order.Count + 1; i <= data.SetupableBehaviourList.Count; i++)
+                {
+                    order.Add(i);
+                }
+                index = order[currentLevelIndex % data.SetupableBehaviourList.Count];
                 index--;
                 Random.state = oldState;
             }
 
-            behaviour = data.SetupableBehaviourList[index];
+            behaviour = data.SetupableBehaviourList.Count > 0 ? data.SetupableBehaviourList[index] : null;
             if (data.SetupableBehaviourList.Count > 1)
             {
                 behaviour.SetSkipEmptyData(true);
             }
-            else
+            else if (behaviour != null)
             {
                 behaviour.SetSkipEmptyData(false);
             }
@@ -202,7 +209,7 @@ public class ABTestingManager : MonoBehaviour
                 {
                     data.SetupableBehaviourList[i].Clear();
                 }
-                behaviour = data.SetupableBehaviourList[0];
+                behaviour = data.SetupableBehaviourList.Count > 0 ? data.SetupableBehaviourList[0] : null;
             }
 
         }

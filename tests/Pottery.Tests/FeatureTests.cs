@@ -810,6 +810,33 @@ public class FeatureTests
         Assert.Equal(new[] { 0, 0, 0, 0, 0, 1, 2 }, Enumerable.Range(0, 7).Select(l => spikes.SpikeSphereDataList.IndexOf(spikes.GetModeForLevelIndex(l))));
         Assert.Contains(Enumerable.Range(7, 200), l => spikes.GetModeForLevelIndex(l).SphereCount == 0);
 
+        // Cohorts with two, three or five behaviours use each once per block of levels; a cohort
+        // with none sets up and clears nothing.
+        var extra = new SetupableDataPerCohort();
+        AB.SetupableDataPerCohortList.Add(extra);
+        ZalbeViaCohortManager.Instance.OverrideCohortIndexValue = 5;
+        foreach (int count in new[] { 2, 3, 5 })
+        {
+            extra.SetupableBehaviourList = behaviours.Concat(behaviours).Take(count).ToList();
+            for (int block = 4; block < 8; block++)
+            {
+                var blockPicks = new List<int>();
+                for (int level = block * count; level < (block + 1) * count; level++)
+                {
+                    gameplay.OnObstacleSetup.Invoke(level);
+                    blockPicks.Add(AB.LastSetupableIndexSetup);
+                    game.Frames(1);
+                    gameplay.OnObstacleClear.Invoke();
+                }
+                Assert.Equal(Enumerable.Range(0, count), blockPicks.OrderBy(i => i));
+            }
+        }
+        extra.SetupableBehaviourList.Clear();
+        game.ClearLog();
+        gameplay.OnObstacleSetup.Invoke(20);
+        gameplay.OnObstacleClear.Invoke();
+        Assert.Equal(2, game.Count("Behaviour is null"));
+
         // Same level, same layout, and the random state of the rest of the game is left as it was.
         UnityEngine.Random.InitState(5);
         float expected = UnityEngine.Random.value;
