@@ -118,7 +118,7 @@ public class ArcSetupableBehaviour : GameplaySetupableBehaviour
             arcModeYList.Add(spawnPosition.y);
             // Scale by Cylinder...
             float cylinderDownYPosition = CylinderRootTransform.position.y;
-            float cylinderUpYPosition = (cylinderDownYPosition + CylinderFullHeight) * GameplayManager.Instance.CurrentActiveScale;
+            float cylinderUpYPosition = cylinderDownYPosition + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
             spawnPosition.y = Mathf.Lerp(cylinderDownYPosition, cylinderUpYPosition, spawnPosition.y);
 
             int objectRotationDirection = TapPositionTracker.Instance.CurrentTapHalfDifference >= 0 ? 1 : -1;

@@ -65,7 +65,7 @@ public class RingSetupableBehaviour : GameplaySetupableBehaviour
         var rotation = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
 
         float minY = CylinderRootTransform.position.y;
-        float maxY = (minY + CylinderFullHeight) * GameplayManager.Instance.CurrentActiveScale;
+        float maxY = minY + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
 
         minY += MinOffset;
         maxY -= MaxOffset;

@@ -191,7 +191,7 @@ public class SpikeSphereController : GameplaySetupableBehaviour
             y1Chain.Add(localPos.y);
 
             float localScale = CylinderRootTransform.position.y;
-            float fullScale = (localScale + CylinderFullHeight) * GameplayManager.Instance.CurrentActiveScale;
+            float fullScale = localScale + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
             localPos.y = Mathf.Lerp(localScale, fullScale, localPos.y);
 
             int direction = TapPositionTracker.Instance.CurrentTapHalfDifference >= 0 ? 1 : -1;

@@ -840,6 +840,7 @@ public class FeatureTests
         // Same level, same layout, and the random state of the rest of the game is left as it was.
         UnityEngine.Random.InitState(5);
         float expected = UnityEngine.Random.value;
+        gameplay.CurrentActiveScale = 0.8f;
         foreach (var (behaviour, instances) in new (GameplaySetupableBehaviour, List<GameObject>)[]
             { (spikes, spikes.SpikeSphereInstanceList), (arcs, arcs.ArcInstanceList), (rings, rings.RingInstanceList) })
         {
@@ -853,6 +854,20 @@ public class FeatureTests
                 Assert.NotEmpty(instances);
                 Assert.Equal(layout ?? Layout(instances), Layout(instances));
                 layout = Layout(instances);
+                game.Frames(1);
+                behaviour.Clear();
+            }
+            // With the clay standing higher, the obstacles stand as much higher.
+            Transform clay = spikes.CylinderRootTransform;
+            string heights = null;
+            foreach (float lift in new[] { 0f, 0.5f })
+            {
+                clay.position += Vector3.up * lift;
+                behaviour.SetupForLevelIndex(17);
+                string lifted = string.Join(" ", instances.Select(o => (o.transform.position.y - lift).ToString("F3")));
+                Assert.Equal(heights ?? lifted, lifted);
+                heights = lifted;
+                clay.position -= Vector3.up * lift;
                 game.Frames(1);
                 behaviour.Clear();
             }
