@@ -12,6 +12,7 @@ public class MeshWall : MonoBehaviour
 
     private Vector3[] verticesNo3D;
     private Vector2[] vertices2DForTriangulation;
+    private Mesh lastGeneratedMesh;
 
     private void OnDrawGizmosSelected()
     {
@@ -38,7 +39,7 @@ public class MeshWall : MonoBehaviour
 
         int verticesLength = ringVertCount * 2 + 4;
 
-        if (verticesNo3D == null || verticesNo3D.Length == 0)
+        if (verticesNo3D == null || verticesNo3D.Length != verticesLength)
         {
             verticesNo3D = new Vector3[verticesLength];
             vertices2DForTriangulation = new Vector2[verticesLength];
@@ -167,6 +168,11 @@ public class MeshWall : MonoBehaviour
 
         generatedMesh.RecalculateNormals();
 
+        if (lastGeneratedMesh != null)
+        {
+            Destroy(lastGeneratedMesh);
+        }
+        lastGeneratedMesh = generatedMesh;
         Filter.mesh = generatedMesh;
     }
 }

@@ -594,6 +594,12 @@ public class FeatureTests
         Assert.Equal(2 * target.Length + 4, wall.vertices.Length);
         Assert.Equal(3 * (wall.vertices.Length - 2), wall.triangles.Length);
         Assert.Equal(target.Select(v => (v.y, -v.z)).OrderBy(p => p), wall.vertices.Take(target.Length).Select(v => (v.y, v.x)).OrderBy(p => p));
+        // Made again from an outline with fewer rings, it holds only those.
+        Vector3[] fewer = target.Where((v, i) => i % 2 == 0).ToArray();
+        TestGame.Gameplay.CurrentMeshWall.CreateMesh(fewer);
+        wall = TestGame.Gameplay.CurrentMeshWall.Filter.mesh;
+        Assert.Equal(2 * fewer.Length + 4, wall.vertices.Length);
+        Assert.Equal(3 * (wall.vertices.Length - 2), wall.triangles.Length);
     }
 
     [Fact]
