@@ -107,7 +107,7 @@ public class CustomGradientData : ScriptableObject {
         {
             float lowest = CustomGradientUtilities.LowestGradientHue(Gradients[i]);
             
-            if (lowest > 0)
+            if (lowest >= 0)
                 CustomGradientUtilities.Reverse(Gradients[i]);
         }
     }
@@ -118,7 +118,7 @@ public class CustomGradientData : ScriptableObject {
     public void SortGradientsByLowestHue()
     {
         Gradients.Sort(delegate (Gradient a, Gradient b) {
-            return CustomGradientUtilities.LowestGradientHue(a) < CustomGradientUtilities.LowestGradientHue(b) ? -1 : 1;
+            return CustomGradientUtilities.LowestGradientHue(a).CompareTo(CustomGradientUtilities.LowestGradientHue(b));
         });
     }
 
@@ -128,7 +128,7 @@ public class CustomGradientData : ScriptableObject {
     public void SortGradientsByHighestHue()
     {
         Gradients.Sort(delegate (Gradient a, Gradient b) {
-            return !(CustomGradientUtilities.LowestGradientHue(a) < CustomGradientUtilities.LowestGradientHue(b)) ? -1 : 1;
+            return CustomGradientUtilities.LowestGradientHue(b).CompareTo(CustomGradientUtilities.LowestGradientHue(a));
         });
     }
 }

@@ -70,6 +70,6 @@ public static class CustomGradientUtilities {
         if (hue1 < hue2)
             return hue1;
         else
-            return -1 - hue2;
+            return hue2 - 1;
     }
 }

@@ -546,9 +546,15 @@ public class FeatureTests
         Assert.Equal(Color.red, gradients[1].Evaluate(0f));
         data.ReverseGradientsToLowerHue();
         Assert.Equal(new Color(1f, 1f, 0f), gradients[0].Evaluate(0f));
-        data.ReverseGradientsToHigherHue();
+        data.ReverseGradientsToHigherHue(); // red>blue starts at hue 0 and goes up: reversed too
         Assert.Equal(Color.magenta, gradients[2].Evaluate(0f));
-        Assert.Equal(Color.red, gradients[1].Evaluate(0f));
+        Assert.Equal(new Color(0f, 0f, 1f), gradients[1].Evaluate(0f));
+        // Gradients of equal lowest hue compare equal, so a long list sorts without an error.
+        var sorted = ScriptableObject.CreateInstance<CustomGradientData>();
+        sorted.Gradients = Enumerable.Range(0, 20).Select(i => gradients[i % 3 == 0 ? 0 : 1]).ToList();
+        sorted.SortGradientsByHighestHue();
+        Assert.Equal(CustomGradientUtilities.LowestGradientHue(gradients[0]), CustomGradientUtilities.LowestGradientHue(sorted.Gradients[0]));
+        Assert.Equal(CustomGradientUtilities.LowestGradientHue(gradients[1]), CustomGradientUtilities.LowestGradientHue(sorted.Gradients[19]));
 
         CustomGradientLRDisplay.Instance.PreviewGradientsInScene(gradients);
         Transform preview = TestGame.Find("CustomGradientLRDisplay").transform;
