@@ -301,8 +301,8 @@ namespace Dalmevan.Sauce.Internal.Ads
         }
 
         /// <summary>
-        /// Before init this only cancels a queued request; after init it hides the banner only if a
-        /// show was requested.
+        /// Before init, or after it while no banner object exists yet, this cancels a queued
+        /// request; with a banner it hides it only if a show was requested.
         /// </summary>
         public static void HideBanner()
         {
@@ -317,6 +317,7 @@ namespace Dalmevan.Sauce.Internal.Ads
             if (_bannerAd == null)
             {
                 DalmevanLog.Log(TAG, "No registered banner ad unit.");
+                _bannerShouldShow = false;
                 return;
             }
             if (!_bannerShown)
@@ -518,6 +519,7 @@ namespace Dalmevan.Sauce.Internal.Ads
             {
                 _bannerAd.Destroy();
                 _bannerAd = null;
+                _bannerShown = false;
             }
 
             if (_interstitialAd != null)
