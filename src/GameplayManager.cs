@@ -249,7 +249,7 @@ public class GameplayManager : MonoBehaviour
     public bool IsBonusLevel { get { return IsIndexBonusLevel(CurrentLevelIndex); } }
     public bool IsIndexBonusLevel(int levelIndex)
     {
-        return (levelIndex + 1) % 5 == 0;
+        return (levelIndex + 1) % BonusLevelMod == 0;
     }
 
     public int CurrentScoreFactor
@@ -463,7 +463,7 @@ public class GameplayManager : MonoBehaviour
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < keysAsFloats.Length; i++)
             {
-                sb.Append(keysAsFloats[i]);
+                sb.Append(keysAsFloats[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                 if (i < keysAsFloats.Length - 1)
                     sb.Append(';');
             }
@@ -483,7 +483,7 @@ public class GameplayManager : MonoBehaviour
             float[] keysAsString = new float[tokens.Length];
             for (int i = 0; i < tokens.Length; i++)
             {
-                keysAsString[i] = float.Parse(tokens[i]);
+                keysAsString[i] = float.Parse(tokens[i], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             Keyframe[] keys = new Keyframe[keysAsString.Length / 2];

@@ -103,7 +103,7 @@ public class PotteryModelData : ScriptableObject
             var curveGenerationParameters = CurveGenerationParametersList[UnityEngine.Random.Range(0, CurveGenerationParametersList.Count)];
             int x;
             int min = x =
-                Mathf.Clamp(Mathf.CeilToInt((float) ((levelIndex + 1) / LevelsForMiddlePointCountIncrease)),
+                Mathf.Clamp(Mathf.CeilToInt((float) (levelIndex + 1) / LevelsForMiddlePointCountIncrease),
                     MinMiddlePointCount, MaxMiddlePointCount);
             Curve = curveGenerationParameters.GenerateCurve(min, x);
             UnityEngine.Random.state = state;

@@ -89,7 +89,7 @@ public class SpikeSphereController : GameplaySetupableBehaviour
         var state = Random.state;
 
         int setLength = SetList.Count;
-        Random.InitState(SetSeed);
+        Random.InitState(SetSeed + setIndex);
         int setRandomIndex = Random.Range(0, setLength);
 
         List<int> chosenSet = SetList[setRandomIndex].List;
