@@ -60,7 +60,7 @@ public class MeshController : MonoBehaviour
         }
 
         var meshTransform = this.MeshDeform.transform;
-        _meshZPlane = new Plane(meshTransform.up, meshTransform.right, meshTransform.position);
+        _meshZPlane = new Plane(meshTransform.position + meshTransform.up, meshTransform.position + meshTransform.right, meshTransform.position);
     }
 
     public void ForceStopDeforming()

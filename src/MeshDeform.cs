@@ -80,6 +80,10 @@ public class MeshDeform : MonoBehaviour
             Debug.Log("Inited mesh on enable", gameObject);
             CopyInitialMeshToMeshCopy();
         }
+        if (_isApplyingNewMeshCollider)
+        {
+            StartCoroutine(ApplyMeshColliderMesh());
+        }
     }
 
     private void Start()
@@ -101,6 +105,7 @@ public class MeshDeform : MonoBehaviour
         }
 
         DidInit = true;
+        _shouldInitOnEnable = false;
 
         MeshCopy = new Mesh();
         _vertices = MeshCopy.vertices = InitialMesh.vertices;

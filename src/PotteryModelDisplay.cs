@@ -59,6 +59,7 @@ public class PotteryModelDisplay : MonoBehaviour {
 
         if (ShowOriginalPositions)
         {
+            _renderer.positionCount = count;
             for (int i = 0; i < count; i++)
             {
                 _renderer.SetPosition(i, verts[i]);
