@@ -17,7 +17,7 @@ public class ColorInputField : MonoBehaviour, ISelectHandler,
 
     public void OnDeselect(BaseEventData eventData)
     {
-        if (!ColorUtility.TryParseHtmlString(InputField.text, out var c))
+        if (!ColorUtility.TryParseHtmlString("#" + InputField.text, out var c))
         {
             SetCurrentColorExternal(CurrentColor);
         }

@@ -209,6 +209,7 @@ public class ColorRuntimeManager : MonoBehaviour
             Destroy(_currentPotteryMultiplyTexture);
             _currentPotteryMultiplyTexture = null;
             PotteryMaterial.SetTexture("_ColorMultiplyTexture", null);
+            PotteryReferenceMaterial.SetTexture("_ColorMultiplyTexture", null);
         }
         if (_currentPotteryWheelMultiplyTexture != null)
         {
