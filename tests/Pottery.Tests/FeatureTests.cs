@@ -1,4 +1,4 @@
-// Tests of jobs 10 to 19 (sound, haptics, languages, no-ads, analytics, cohorts, obstacles, test
+// Tests of the features (sound, haptics, languages, no-ads, analytics, cohorts, obstacles, test
 // panels, editor tools, the SDK as a library) through the scene as the start builds it, then of the
 // rules they rest on: interstitial pacing, language files and fallbacks, cohort index, obstacle
 // placement, purchase callbacks.
@@ -89,10 +89,10 @@ public class FeatureTests
 
     static float DegreesBetween(Quaternion a, Quaternion b) => 2f * (float)Math.Acos(Math.Min(1f, Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w))) * Mathf.Rad2Deg;
 
-    // ---- A. One test a job ----
+    // ---- A. The features ----
 
     [Fact]
-    public void Job10_VolumeSavedOnLeavingMenu_SoundPerEvent_DeformationLoop()
+    public void VolumeSavedOnLeavingMenu_SoundPerEvent_DeformationLoop()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"), Level(2));
         AudioManager audio = AudioManager.Instance;
@@ -143,7 +143,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job11_HapticPerEvent_CarvingVibrationUntilRelease()
+    public void HapticPerEvent_CarvingVibrationUntilRelease()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"), Level(1));
         game.Play();
@@ -175,7 +175,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job12_LanguageChoiceSavedAndFollowedByTextsFontsAndSprites()
+    public void LanguageChoiceSavedAndFollowedByTextsFontsAndSprites()
     {
         using var game = new TestGame(null, NoTutorial);
         TextMeshProUGUI title = On<TextMeshProUGUI>("Title");
@@ -214,7 +214,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job13_NoAdsPurchaseUnpaid_Restore_PremiumRemovesAds()
+    public void NoAdsPurchaseUnpaid_Restore_PremiumRemovesAds()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"));
         game.Wait(0.5f);
@@ -259,7 +259,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job14_AnalyticsTrackersAndGameEventsToTheSdk()
+    public void AnalyticsTrackersAndGameEventsToTheSdk()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"), Level(2));
         Assert.True(game.Logged("Tracker event: app_open {"));
@@ -291,7 +291,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job15_CohortFromSdk_OverrideWins_ObstaclesAndCustomBehavioursPerCohort()
+    public void CohortFromSdk_OverrideWins_ObstaclesAndCustomBehavioursPerCohort()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("arcs"), Level(6));
         ZalbeViaCohortManager cohorts = ZalbeViaCohortManager.Instance;
@@ -323,7 +323,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job16_ObstaclesPerLevel_TurnOrMove_ClearedAtLevelEnd_TapSideKept()
+    public void ObstaclesPerLevel_TurnOrMove_ClearedAtLevelEnd_TapSideKept()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"), Level(6));
         List<GameObject> spheres = TestGame.Gameplay.SpikeSphereController.SpikeSphereInstanceList;
@@ -383,7 +383,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job17_TestPanels()
+    public void TestPanels()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"));
         Slider("HapticModeSlider").value = (int)HapticTypes.Warning;
@@ -451,7 +451,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job18_ContextMenuItems()
+    public void EditorContextMenuItems()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"), Level(3), ("Dalmevan.GDPRConsent.Ads", 1));
         GameplayManager gameplay = TestGame.Gameplay;
@@ -536,7 +536,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job18_ToolCalls()
+    public void EditorToolCalls()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"));
         CustomGradientData data = Resources.Load<CustomGradientData>("CustomGradientData");
@@ -609,7 +609,7 @@ public class FeatureTests
     }
 
     [Fact]
-    public void Job19_SdkAsLibrary()
+    public void SdkAsLibrary()
     {
         using var game = new TestGame(null, NoTutorial, Cohort("spikes"));
         game.Frames(10);
@@ -656,7 +656,7 @@ public class FeatureTests
         Assert.True(game.Logged("Cross-promo tracker event: promo_click {bundle_id_source_game=com.example.pottery, bundle_id_promoted_game=com.example.other, video_name=clip.mp4, platform=android, session_id=" + session));
     }
 
-    // ---- B. The rules the jobs rest on ----
+    // ---- B. The rules the features rest on ----
 
     [Fact]
     public void InterstitialDisplayConditions_PacedByTimeAndGames_RewardedVideoRestartsTheWait()

@@ -1,4 +1,4 @@
-// The game's jobs 1 to 9 played as a player does (menu, carving, lives, ads, bonus level, tutorial,
+// The game played as a player does (menu, carving, lives, ads, bonus level, tutorial,
 // pause), then the rules they rest on: the state flow, lives and the win check, level index and
 // bonus levels, the stored level curve, and the score.
 using System;
@@ -76,10 +76,10 @@ public class GameFlowTests
         Assert.IsType<GameStateGameplay>(TestGame.CurrentState);
     }
 
-    // ===== The jobs =====
+    // ===== The game played =====
 
     [Fact]
-    public void Job1_StartCommandRunsTheGameAndPrintsTheScreen()
+    public void StartCommandRunsTheGameAndPrintsTheScreen()
     {
         string prefs = Path.Combine(Path.GetTempPath(), "pottery-start-" + Guid.NewGuid().ToString("N") + ".json");
         var output = new StringWriter();
@@ -116,7 +116,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job2_LaunchShowsTheMenuWithSavedValuesBannerPrivacyAndCrossPromo()
+    public void LaunchShowsTheMenuWithSavedValuesBannerPrivacyAndCrossPromo()
     {
         using var game = AtLevel(1, "spikes", ("PPKey_MaxScore", 120), ("PPKey_Volume", 0.3f));
         Assert.IsType<GameStateMenu>(TestGame.CurrentState);
@@ -140,7 +140,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job3_PlayALevelCarveAndWinPerfectly()
+    public void PlayALevelCarveAndWinPerfectly()
     {
         using var game = AtLevel(2);
         game.Play();
@@ -202,7 +202,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job4_TooDeepOrAnObstacleCostsALifeAndZeroLivesEndTheGame()
+    public void TooDeepOrAnObstacleCostsALifeAndZeroLivesEndTheGame()
     {
         using var game = AtLevel(5);
         game.Play();
@@ -238,7 +238,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job5_AfterAWinContinueShowsAPacedInterstitialAndTheNextLevelKeptAcrossARestart()
+    public void AfterAWinContinueShowsAPacedInterstitialAndTheNextLevelKeptAcrossARestart()
     {
         using var game = AtLevel(1);
         game.Play();
@@ -267,7 +267,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job6_GameOverRetryKeepsTheScoreNoThanksResetsItMenuGoesBack()
+    public void GameOverRetryKeepsTheScoreNoThanksResetsItMenuGoesBack()
     {
         using var game = AtLevel(1);
         game.Play();
@@ -305,7 +305,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job7_EveryFifthLevelIsABonusLevel()
+    public void EveryFifthLevelIsABonusLevel()
     {
         using var game = AtLevel(3);
         game.Play();
@@ -329,7 +329,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job8_FirstPlayTutorialStepsIgnoreAreaNoScoringAndSavedSteps()
+    public void FirstPlayTutorialStepsIgnoreAreaNoScoringAndSavedSteps()
     {
         using var game = new TestGame(null, ("Dalmevan.Cohort", "spikes"));
         game.Play();
@@ -400,7 +400,7 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void Job9_PauseStopsTheGameResumeGoesOnMenuLeaves()
+    public void PauseStopsTheGameResumeGoesOnMenuLeaves()
     {
         using var game = AtLevel(1);
         game.Play();
@@ -441,7 +441,7 @@ public class GameFlowTests
         Assert.False(game.Logged("Exception:"));
     }
 
-    // ===== The rules the jobs rest on =====
+    // ===== The rules the game rests on =====
 
     [Fact]
     public void StateFlow_SetupStartsGameplayWonLevelsGoOnTutorialSkipsAdsTheInterstitialFlag()
