@@ -100,10 +100,10 @@ public class LocalizationDataManager : ScriptableObject
 
 	public int GetIndexForLanguageID(string languageID)
 	{
-		int result = -1;
-		if (LanguageIDToDataIndex.TryGetValue(languageID, out result))
+		int index = -1;
+		if (LanguageIDToDataIndex.TryGetValue(languageID, out index))
 		{
-			return result;
+			return index;
 		}
 		Debug.LogError("Error - LocalizationDataManager - unknown language id \"" + languageID + "\"");
 		return 0;
@@ -111,10 +111,10 @@ public class LocalizationDataManager : ScriptableObject
 
 	public LanguageData GetLanguageDataForID(string languageID)
 	{
-		int result = -1;
-		if (LanguageIDToDataIndex.TryGetValue(languageID, out result))
+		int index = -1;
+		if (LanguageIDToDataIndex.TryGetValue(languageID, out index))
 		{
-			return LanguageDataList[result];
+			return LanguageDataList[index];
 		}
 		Debug.LogError("Error - LocalizationDataManager - unknown language id \"" + languageID + "\"");
 		return LanguageDataList[0];
@@ -132,25 +132,25 @@ public class LocalizationDataManager : ScriptableObject
 
 	public LanguageFontData GetNativeFontAsset(int languageIndex)
 	{
-		LanguageData languageDataForIndex = GetLanguageDataForIndex(languageIndex);
-		return languageDataForIndex.FontDataAssetList[languageDataForIndex.NativeFontIndex];
+		LanguageData languageData = GetLanguageDataForIndex(languageIndex);
+		return languageData.FontDataAssetList[languageData.NativeFontIndex];
 	}
 
 	public LanguageFontData GetFontAsset(int languageIndex, int fontIndex)
 	{
-		LanguageData languageDataForIndex = GetLanguageDataForIndex(languageIndex);
-		int count = languageDataForIndex.FontDataAssetList.Count;
+		LanguageData languageData = GetLanguageDataForIndex(languageIndex);
+		int count = languageData.FontDataAssetList.Count;
 		if (fontIndex < 0)
 		{
 			if (count > 0)
 			{
-				return languageDataForIndex.FontDataAssetList[0];
+				return languageData.FontDataAssetList[0];
 			}
 			return DefaultFontAsset;
 		}
 		if (fontIndex < count)
 		{
-			return languageDataForIndex.FontDataAssetList[fontIndex];
+			return languageData.FontDataAssetList[fontIndex];
 		}
 		Debug.LogError("Invalid font index " + fontIndex + " for language index " + languageIndex + ", returning default");
 		return DefaultFontAsset;
@@ -181,10 +181,10 @@ public class LocalizationDataManager : ScriptableObject
 	public Sprite GetSpriteForIndex(string key, int languageIndex)
 	{
 		string languageID = GetLanguageDataForIndex(languageIndex).LanguageID;
-		int value = -1;
-		if (LanguageSpriteDataKeyToIndex.TryGetValue(key, out value))
+		int spriteDataIndex = -1;
+		if (LanguageSpriteDataKeyToIndex.TryGetValue(key, out spriteDataIndex))
 		{
-			return LanguageSpriteData[value].GetSprite(languageID);
+			return LanguageSpriteData[spriteDataIndex].GetSprite(languageID);
 		}
 		Debug.LogError("No sprite found for key \"" + key + "\" and language id \"" + languageID + "\", returning default sprite");
 		return DefaultLocalizationSprite;
@@ -192,9 +192,8 @@ public class LocalizationDataManager : ScriptableObject
 
 	public Dictionary<string, string> LoadLanguage(int languageIndex)
 	{
-		LanguageData languageDataForIndex = GetLanguageDataForIndex(languageIndex);
-		string rootFolderLocation = languageDataForIndex.RootFolderLocation;
-		TextAsset[] array = Resources.LoadAll<TextAsset>(rootFolderLocation);
+		LanguageData languageData = GetLanguageDataForIndex(languageIndex);
+		TextAsset[] textAssets = Resources.LoadAll<TextAsset>(languageData.RootFolderLocation);
 		Dictionary<string, string> result = new Dictionary<string, string>();
 		if (DoLogLoadingProblemsToTempFile)
 		{
@@ -202,59 +201,58 @@ public class LocalizationDataManager : ScriptableObject
 		}
 		string[] contentDelimiter = ContentDelimiter;
 		char commentCharacter = CommentCharacter;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < textAssets.Length; i++)
 		{
-			TextAsset textAsset = array[i];
-			string text = array[i].text;
-			string[] array2 = text.Split(NewlineSplit, StringSplitOptions.None);
-			for (int j = 0; j < array2.Length; j++)
+			TextAsset textAsset = textAssets[i];
+			string[] lines = textAsset.text.Split(NewlineSplit, StringSplitOptions.None);
+			for (int j = 0; j < lines.Length; j++)
 			{
-				string text2 = array2[j];
-				if (string.IsNullOrEmpty(text2))
+				string line = lines[j];
+				if (string.IsNullOrEmpty(line))
 				{
 					continue;
 				}
-				if (text2[0] == commentCharacter)
+				if (line[0] == commentCharacter)
 				{
 				}
-				else if (text2.Contains(contentDelimiter[0]))
+				else if (line.Contains(contentDelimiter[0]))
 				{
-					string[] array3 = text2.Split(contentDelimiter, StringSplitOptions.RemoveEmptyEntries);
-					if (array3.Length == 2)
+					string[] parts = line.Split(contentDelimiter, StringSplitOptions.RemoveEmptyEntries);
+					if (parts.Length == 2)
 					{
-						string text3 = array3[0].Trim();
-						string text4 = array3[1].Trim();
-						string value = string.Empty;
-						if (result.TryGetValue(text3, out value))
+						string key = parts[0].Trim();
+						string value = parts[1].Trim();
+						string existingValue = string.Empty;
+						if (result.TryGetValue(key, out existingValue))
 						{
 							if (LogDuplicateKeys && DoLogToConsole)
 							{
-								Debug.LogError("Warning line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + text2 + "\"\nKey = \"" + text3 + "\" already present with value = \"" + value + "\" new value = \"" + text4 + "\"");
+								Debug.LogError("Warning line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + line + "\"\nKey = \"" + key + "\" already present with value = \"" + existingValue + "\" new value = \"" + value + "\"");
 							}
 						}
 						else
 						{
-							text4 = text4.Replace(NewlineToken, Environment.NewLine);
-							result.Add(text3, text4);
+							value = value.Replace(NewlineToken, Environment.NewLine);
+							result.Add(key, value);
 						}
 					}
 					else if (LogInvalidDelimiterLine && DoLogToConsole)
 					{
-						Debug.LogError("Invalid line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + text2 + "\"\nwrong amount of delimited (by \"" + contentDelimiter[0] + "\"content = " + array3.Length);
+						Debug.LogError("Invalid line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + line + "\"\nwrong amount of delimited (by \"" + contentDelimiter[0] + "\"content = " + parts.Length);
 					}
 				}
 				else if (LogInvalidNoDelimiterLine && DoLogToConsole)
 				{
-					Debug.LogError("Invalid line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + text2 + "\"\nnot a comment (" + commentCharacter + ") nor a delimited line (" + contentDelimiter[0] + ")");
+					Debug.LogError("Invalid line in file " + textAsset.name + "\" line " + (j + 1) + " \"" + line + "\"\nnot a comment (" + commentCharacter + ") nor a delimited line (" + contentDelimiter[0] + ")");
 				}
 			}
 		}
-		for (int k = 0; k < array.Length; k++)
+		for (int k = 0; k < textAssets.Length; k++)
 		{
-			Resources.UnloadAsset(array[k]);
-			array[k] = null;
+			Resources.UnloadAsset(textAssets[k]);
+			textAssets[k] = null;
 		}
-		array = null;
+		textAssets = null;
 		return result;
 	}
 }
