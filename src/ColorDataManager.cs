@@ -42,7 +42,7 @@ public class ColorDataManager : ScriptableObject
     {
         Texture2D result = new Texture2D(GradientToTextureWidth, GradientToTextureHeight, TextureFormat.RGBA32, false);
 
-        Color[] cs = new Color[GradientToTextureWidth * GradientToTextureHeight];
+        Color[] pixels = new Color[GradientToTextureWidth * GradientToTextureHeight];
 
         float heightf = GradientToTextureHeight - 1;
 
@@ -53,11 +53,11 @@ public class ColorDataManager : ScriptableObject
 
             for (int i = 0; i < GradientToTextureWidth; i++)
             {
-                cs[i + offset] = c;
+                pixels[i + offset] = c;
             }
         }
 
-        result.SetPixels(cs);
+        result.SetPixels(pixels);
         result.wrapMode = TextureWrapMode.Clamp;
         result.Apply();
 

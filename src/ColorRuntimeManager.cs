@@ -321,7 +321,7 @@ public class ColorRuntimeManager : MonoBehaviour
             // Index 0 with the bonus flag false is the starting palette. The blink colour is then
             // reset so the target cylinder starts at its default, whatever colour the material
             // asset last held.
-            GameplayManager.Instance.OnCurrentLevelIndexChanged.AddListener(OnCurrentLevelNumberChangedListener);
+            GameplayManager.Instance.OnCurrentLevelIndexChanged.AddListener(OnCurrentLevelIndexChangedListener);
 
             SetColorDataInstant(ColorDataManager.Instance.GetColorDataForIndex(0, false).ColorData);
             ResetBlinkingColor();
@@ -343,12 +343,12 @@ public class ColorRuntimeManager : MonoBehaviour
         }
     }
 
-    private void OnCurrentLevelNumberChangedListener(int level)
+    private void OnCurrentLevelIndexChangedListener(int levelIndex)
     {
         // IsBonusLevel is read at the moment the event fires and chooses between the bonus and
         // regular palettes for this level index.
-        ColorDataSO colorData = ColorDataManager.Instance.GetColorDataForIndex(level, GameplayManager.Instance.IsBonusLevel);
-        SetColorDataInstant(colorData.ColorData);
+        ColorDataSO colorDataSO = ColorDataManager.Instance.GetColorDataForIndex(levelIndex, GameplayManager.Instance.IsBonusLevel);
+        SetColorDataInstant(colorDataSO.ColorData);
     }
 
     private void SetColorDataInstant(ColorData colorData)

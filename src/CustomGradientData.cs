@@ -38,9 +38,9 @@ public class CustomGradientData : ScriptableObject {
 
                 if (addedPadding)
                 {
-                    for (int x2 = 0; x2 < TexturePaddingBetweenGradients; x2++)
+                    for (int paddingY = 0; paddingY < TexturePaddingBetweenGradients; paddingY++)
                     {
-                        colors[x + (start + TextureHeightPerGradient+x2)*width] = Color.black;
+                        colors[x + (start + TextureHeightPerGradient+paddingY)*width] = Color.black;
                     }
                 }
             }

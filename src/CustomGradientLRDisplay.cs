@@ -47,10 +47,10 @@ public class CustomGradientLRDisplay : MonoBehaviour {
         Vector2 offset = -(count - 1) * 0.5f * spacing;
         for (int i = 0; i < length; i++)
         {
-            int yCount = count - 1 - i / count;
-            int xCount = i % (count);
+            int row = count - 1 - i / count;
+            int column = i % (count);
 
-            Vector3 startPosition = offset + new Vector2(spacing.x*xCount, spacing.y*yCount);
+            Vector3 startPosition = offset + new Vector2(spacing.x*column, spacing.y*row);
 
             var inst = GameObject.Instantiate(prefab, startPosition, Quaternion.identity, trans);
             

@@ -11,11 +11,11 @@ public static class CustomGradientUtilities {
     /// <returns>A copy of this gradient.</returns>
     public static Gradient Clone(this Gradient g)
     {
-        Gradient clon = new Gradient();
-        clon.mode = g.mode;
-        clon.alphaKeys = g.alphaKeys;
-        clon.colorKeys = g.colorKeys;
-        return clon;
+        Gradient clone = new Gradient();
+        clone.mode = g.mode;
+        clone.alphaKeys = g.alphaKeys;
+        clone.colorKeys = g.colorKeys;
+        return clone;
     }
 
     /// <summary>

@@ -74,13 +74,13 @@ public class LocalizationInputKeyUITextAssign : MonoBehaviour
     /// </summary>
     private void UpdateWithDefaultFont()
     {
-        LanguageFontData currentLanguageFontAsset = LocalizationDataManager.Instance.DefaultInputKeyFontAsset;
-        if (currentLanguageFontAsset.FontAsset != Text.font)
+        LanguageFontData defaultFontAsset = LocalizationDataManager.Instance.DefaultInputKeyFontAsset;
+        if (defaultFontAsset.FontAsset != Text.font)
         {
-            Text.font = currentLanguageFontAsset.FontAsset;
-            if (currentLanguageFontAsset.Material != null)
+            Text.font = defaultFontAsset.FontAsset;
+            if (defaultFontAsset.Material != null)
             {
-                Text.fontSharedMaterial = currentLanguageFontAsset.Material;
+                Text.fontSharedMaterial = defaultFontAsset.Material;
             }
         }
     }
@@ -127,11 +127,11 @@ public class LocalizationInputKeyUITextAssign : MonoBehaviour
         }
     }
 
-    private void OnLanguageChangedListener(int lastLanguageID, int newLanguageID)
+    private void OnLanguageChangedListener(int lastLanguageIndex, int newLanguageIndex)
     {
-        if (this != null && enabled && LastLanguageIndexAssigned != newLanguageID)
+        if (this != null && enabled && LastLanguageIndexAssigned != newLanguageIndex)
         {
-            LastLanguageIndexAssigned = newLanguageID;
+            LastLanguageIndexAssigned = newLanguageIndex;
             UpdateContent();
         }
     }

@@ -40,11 +40,11 @@ public class LocalizationSpriteUIImageAssign : MonoBehaviour
         }
     }
 
-    private void OnLanguageChangedListener(int lastLanguageID, int newLanguageID)
+    private void OnLanguageChangedListener(int lastLanguageIndex, int newLanguageIndex)
     {
-        if (enabled && LastLanguageIndexAssigned != newLanguageID)
+        if (enabled && LastLanguageIndexAssigned != newLanguageIndex)
         {
-            LastLanguageIndexAssigned = newLanguageID;
+            LastLanguageIndexAssigned = newLanguageIndex;
             UpdateContent();
         }
     }

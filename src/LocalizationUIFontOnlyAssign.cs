@@ -51,11 +51,11 @@ public class LocalizationUIFontOnlyAssign : MonoBehaviour
         }
     }
 
-    private void OnLanguageChangedListener(int lastLanguageID, int newLanguageID)
+    private void OnLanguageChangedListener(int lastLanguageIndex, int newLanguageIndex)
     {
-        if (enabled && LastLanguageIndexAssigned != newLanguageID)
+        if (enabled && LastLanguageIndexAssigned != newLanguageIndex)
         {
-            LastLanguageIndexAssigned = newLanguageID;
+            LastLanguageIndexAssigned = newLanguageIndex;
             UpdateContent();
         }
     }

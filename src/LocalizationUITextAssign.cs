@@ -128,11 +128,11 @@ public class LocalizationUITextAssign : MonoBehaviour
         }
     }
 
-    private void OnLanguageChangedListener(int lastLanguageID, int newLanguageID)
+    private void OnLanguageChangedListener(int lastLanguageIndex, int newLanguageIndex)
     {
-        if (this != null && enabled && LastLanguageIndexAssigned != newLanguageID)
+        if (this != null && enabled && LastLanguageIndexAssigned != newLanguageIndex)
         {
-            LastLanguageIndexAssigned = newLanguageID;
+            LastLanguageIndexAssigned = newLanguageIndex;
             UpdateContent();
         }
     }
