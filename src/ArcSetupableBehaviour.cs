@@ -145,8 +145,8 @@ public class ArcSetupableBehaviour : GameplaySetupableBehaviour
             ArcInstanceList.Add(arcInstance);
 
             // Rotation opposee a la direction du tap
-            ObjectRotatorPhysics OR = arcInstance.GetComponent<ObjectRotatorPhysics>();
-            OR.RotationSpeed = new Vector3(0, -objectRotationDirection * modeData.RotationSpeed, 0);
+            ObjectRotatorPhysics rotator = arcInstance.GetComponent<ObjectRotatorPhysics>();
+            rotator.RotationSpeed = new Vector3(0, -objectRotationDirection * modeData.RotationSpeed, 0);
 
             StartCoroutine(GenerateAfterFrame(arcInstance, currentAngleSpan));
         }

@@ -47,14 +47,14 @@ public class RingSetupableBehaviour : GameplaySetupableBehaviour
 
         // Skipping excludes entry 0 from the pick. Example with 4 entries: Range(0, 3) gives 0 to
         // 2, shifted to 1 to 3.
-        if (OverrideSkipEmptyData == true)
+        if (OverrideSkipEmptyData)
         {
             randomCount -= 1;
         }
 
         int modeDataIndex = Random.Range(0, randomCount);
 
-        if (OverrideSkipEmptyData == true)
+        if (OverrideSkipEmptyData)
         {
             modeDataIndex += 1;
         }

@@ -30,23 +30,23 @@ public class SpawnCubesInCircle : MonoBehaviour
             float stepRadians = Mathf.PI * 2f * step / stepCount;
             Vector3 point0 = currentPos + Radius * new Vector3(Mathf.Cos(stepRadians), 0f, Mathf.Sin(stepRadians));
 
-            float stepRadians1 = Mathf.PI * 2f * (step + 1) / stepCount;
-            Vector3 point1 = currentPos + Radius * new Vector3(Mathf.Cos(stepRadians1), 0f, Mathf.Sin(stepRadians1));
+            float nextStepRadians = Mathf.PI * 2f * (step + 1) / stepCount;
+            Vector3 point1 = currentPos + Radius * new Vector3(Mathf.Cos(nextStepRadians), 0f, Mathf.Sin(nextStepRadians));
 
             Gizmos.DrawLine(point0, point1);
         }
 
         int totalCount = 0;
         float radiusSquared = Radius * Radius;
-        float halfCubeRange = CubeMaxRadiusPercentage * 2f * Radius / DiameterCubeCount;
-        float halfCubeRangeExtra = -0.5f * DiameterCubeCount * halfCubeRange + 0.5f * halfCubeRange;
-        Vector3 halfScale = halfCubeRange * Vector3.one;
+        float cubeSize = CubeMaxRadiusPercentage * 2f * Radius / DiameterCubeCount;
+        float firstCubeOffset = -0.5f * DiameterCubeCount * cubeSize + 0.5f * cubeSize;
+        Vector3 cubeScale = cubeSize * Vector3.one;
         for (int x = 0; x < DiameterCubeCount; x++)
         {
             for (int y = 0; y < DiameterCubeCount; y++)
             {
                 //square check
-                Vector3 cubePos = new Vector3(halfCubeRangeExtra + x * halfCubeRange, 0f, halfCubeRangeExtra + y * halfCubeRange);
+                Vector3 cubePos = new Vector3(firstCubeOffset + x * cubeSize, 0f, firstCubeOffset + y * cubeSize);
                 if (cubePos.sqrMagnitude > radiusSquared)
                 {
                     continue;
@@ -56,26 +56,26 @@ public class SpawnCubesInCircle : MonoBehaviour
 
                 if (GizmoDrawCube && totalCount <= DrawCountLimit)
                 {
-                    Gizmos.DrawWireCube(currentPos + cubePos, halfScale);
+                    Gizmos.DrawWireCube(currentPos + cubePos, cubeScale);
                 }
             }
         }
 
         if (GizmoDrawCubeFullForHeight)
         {
-            int totalCount2 = 0;
+            int totalCountForHeight = 0;
 
-            int height = Mathf.CeilToInt(Height / halfCubeRange);
-            for (int z = 0; z < height; z++)
+            int layerCount = Mathf.CeilToInt(Height / cubeSize);
+            for (int z = 0; z < layerCount; z++)
             {
-                Vector3 posZ = Vector3.up * halfCubeRange * z;
+                Vector3 layerOffset = Vector3.up * cubeSize * z;
 
                 //more gizmo curve calcs
-                float curveSquared = radiusSquared;
+                float layerRadiusSquared = radiusSquared;
                 if (GizmoDrawCurve)
                 {
-                    curveSquared = Radius * Curve.Evaluate((float)z / (height - 1));
-                    curveSquared *= curveSquared;
+                    layerRadiusSquared = Radius * Curve.Evaluate((float)z / (layerCount - 1));
+                    layerRadiusSquared *= layerRadiusSquared;
                 }
 
                 for (int x = 0; x < DiameterCubeCount; x++)
@@ -83,24 +83,24 @@ public class SpawnCubesInCircle : MonoBehaviour
                     for (int y = 0; y < DiameterCubeCount; y++)
                     {
                         //square check
-                        Vector3 cubePos = new Vector3(halfCubeRangeExtra + x * halfCubeRange, 0f, halfCubeRangeExtra + y * halfCubeRange);
-                        if (cubePos.sqrMagnitude > curveSquared)
+                        Vector3 cubePos = new Vector3(firstCubeOffset + x * cubeSize, 0f, firstCubeOffset + y * cubeSize);
+                        if (cubePos.sqrMagnitude > layerRadiusSquared)
                         {
                             continue;
                         }
 
-                        totalCount2++;
+                        totalCountForHeight++;
 
-                        if (totalCount2 <= DrawCountLimit)
+                        if (totalCountForHeight <= DrawCountLimit)
                         {
-                            Gizmos.DrawCube(currentPos + cubePos + posZ, halfScale);
+                            Gizmos.DrawCube(currentPos + cubePos + layerOffset, cubeScale);
                         }
                     }
                 }
             }
         }
 
-        GizmoDebug_CubeCountForHeight = totalCount * Mathf.CeilToInt(Height / halfCubeRange);
+        GizmoDebug_CubeCountForHeight = totalCount * Mathf.CeilToInt(Height / cubeSize);
         GizmoDebug_CubeCountForSlice = totalCount;
     }
 

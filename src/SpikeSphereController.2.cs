@@ -155,44 +155,44 @@ public class SpikeSphereController : GameplaySetupableBehaviour
 
         SpikeSphereData modeForLevel = GetModeForLevelIndex(levelIndex);
 
-        List<float> y1Chain = new List<float>();
+        List<float> sphereYList = new List<float>();
         for (int i = 0; i < modeForLevel.SphereCount; i++)
         {
-            Vector3 localPos = new Vector3(0, 0, 0);
+            Vector3 spawnPosition = new Vector3(0, 0, 0);
 
             if (modeForLevel.SphereCount == 1)
             {
-                localPos.y = Random.Range(SphereYRange.x, SphereYRange.y);
+                spawnPosition.y = Random.Range(SphereYRange.x, SphereYRange.y);
             }
             else if (modeForLevel.SphereCount == 2)
             {
                 if (i == 0)
                 {
-                    localPos.y = Random.Range(SphereYRange.x, SphereYRange.y);
+                    spawnPosition.y = Random.Range(SphereYRange.x, SphereYRange.y);
                 }
                 else
                 {
-                    float y1 = y1Chain[i - 1];
+                    float lastSphereY = sphereYList[i - 1];
 
-                    float y1Distance = Mathf.Abs(y1 - SphereYRange.x);
-                    float y2Distance = Mathf.Abs(SphereYRange.y - y1);
+                    float lastDiffToMin = Mathf.Abs(lastSphereY - SphereYRange.x);
+                    float lastDiffToMax = Mathf.Abs(SphereYRange.y - lastSphereY);
 
-                    if (y1Distance > y2Distance)
+                    if (lastDiffToMin > lastDiffToMax)
                     {
-                        localPos.y = Random.Range(SphereYRange.x, y1 - SphereYSpacing);
+                        spawnPosition.y = Random.Range(SphereYRange.x, lastSphereY - SphereYSpacing);
                     }
                     else
                     {
-                        localPos.y = Random.Range(y1 + SphereYSpacing, SphereYRange.y);
+                        spawnPosition.y = Random.Range(lastSphereY + SphereYSpacing, SphereYRange.y);
                     }
                 }
             }
             
-            y1Chain.Add(localPos.y);
+            sphereYList.Add(spawnPosition.y);
 
-            float localScale = CylinderRootTransform.position.y;
-            float fullScale = localScale + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
-            localPos.y = Mathf.Lerp(localScale, fullScale, localPos.y);
+            float cylinderDownYPosition = CylinderRootTransform.position.y;
+            float cylinderUpYPosition = cylinderDownYPosition + CylinderFullHeight * GameplayManager.Instance.CurrentActiveScale;
+            spawnPosition.y = Mathf.Lerp(cylinderDownYPosition, cylinderUpYPosition, spawnPosition.y);
 
             int direction = TapPositionTracker.Instance.CurrentTapHalfDifference >= 0 ? 1 : -1;
 
@@ -208,7 +208,7 @@ public class SpikeSphereController : GameplaySetupableBehaviour
 
             Quaternion rotation = Quaternion.Euler(0, yRotation, 0);
 
-            GameObject instance = Instantiate(SpikeSpherePrefab, localPos, rotation, transform);
+            GameObject instance = Instantiate(SpikeSpherePrefab, spawnPosition, rotation, transform);
             SpikeSphereInstanceList.Add(instance);
             ObjectRotatorPhysics rotator = instance.GetComponent<ObjectRotatorPhysics>();
             rotator.RotationSpeed = new Vector3(0, -direction * SphereRotationSpeedList[modeForLevel.RotationSpeedIndex], 0);
