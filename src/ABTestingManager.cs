@@ -88,9 +88,7 @@ public class ABTestingManager : MonoBehaviour
 
     private SetupableDataPerCohort GetCurrentCohortData()
     {
-        var index = ZalbeViaCohortManager.Instance.FinalCohortIndex;
-
-        return GetDataForIndex(index);
+        return GetDataForIndex(ZalbeViaCohortManager.Instance.FinalCohortIndex);
     }
 
     private void SetupStartingCohortData()

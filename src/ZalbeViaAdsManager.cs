@@ -208,7 +208,7 @@ public class ZalbeViaAdsManager : MonoBehaviour
     /// </summary>
     public void SetShowInterstitialAndGoToPostOver()
     {
-        (GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup).ShouldShowInterstitial = true;
+        GameLogic.Instance.GetState<GameStateSetup>().ShouldShowInterstitial = true;
         GameLogic.Instance.ChangeState<GameStatePostOver>();
     }
 

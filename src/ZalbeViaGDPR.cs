@@ -53,20 +53,20 @@ public class ZalbeViaGDPR : MonoBehaviour
         // The answer arrives through this callback, so the button's visibility may be set after
         // Start has returned.
         DalmevanSauce.RequestGdprApplicability(
-            is_applicable =>
+            isApplicable =>
             {
-                if (is_applicable)
+                if (isApplicable)
                 {
                     if (GDPRButtonRootObject)
                     {
-                        GDPRButtonRootObject.gameObject.SetActive(true);
+                        GDPRButtonRootObject.SetActive(true);
                     }
                 }
                 else
                 {
                     if (GDPRButtonRootObject)
                     {
-                        GDPRButtonRootObject.gameObject.SetActive(false);
+                        GDPRButtonRootObject.SetActive(false);
                     }
                 }
             });

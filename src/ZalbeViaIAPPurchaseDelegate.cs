@@ -196,7 +196,7 @@ public class ZalbeViaIAPPurchaseDelegate : MonoBehaviour, IPurchaseDelegate
         {
 			SetNoAdsScreenActive(false);
 			SetOpenNoAdsScreenButtonInteractable(false);
-			DalmevanLog.Log(TAG, $"No ads purchased!");
+			DalmevanLog.Log(TAG, "No ads purchased!");
             DalmevanPremium.EnablePremium();
             BuyButton.interactable = false;
         }

@@ -1,7 +1,6 @@
 /*
  * Serializable data holders for a store receipt and a Google Play payload with its signature.
  */
-using Dalmevan.Sauce.Internal.Analytics;
 using System;
 
 namespace Dalmevan.Sauce.Internal.Analytics
