@@ -171,7 +171,7 @@ public class GameplayUI : MonoBehaviour
 
         ScoreManager.Instance.OnScoreAdded.AddListener(OnScoreAdded);
 
-        ScoreManager.Instance.OnCurrentlyActiveDisplaysChanged.AddListener(OnCadChanged);
+        ScoreManager.Instance.OnCurrentlyActiveDisplaysChanged.AddListener(OnCurrentlyActiveDisplaysChangedListener);
 
         GameplayManager.Instance.OnGameWon.AddListener(OnGameWon);
     }
@@ -212,7 +212,7 @@ public class GameplayUI : MonoBehaviour
         }
     }
 
-    private void OnCadChanged(int oldCount, int newCount)
+    private void OnCurrentlyActiveDisplaysChangedListener(int oldCount, int newCount)
     {
     }
 
@@ -299,12 +299,12 @@ public class GameplayUI : MonoBehaviour
         {
             // Every state other than the menu shows lives and stage markers; the activeSelf checks
             // skip redundant SetActive calls.
-            if (LivesGameObject.activeSelf == false)
+            if (!LivesGameObject.activeSelf)
             {
                 LivesGameObject.SetActive(true);
             }
 
-            if (LevelDotsRootObject.activeSelf == false)
+            if (!LevelDotsRootObject.activeSelf)
             {
                 LevelDotsRootObject.SetActive(true);
             }
@@ -361,7 +361,7 @@ public class GameplayUI : MonoBehaviour
     {
         // Praise words appear only when enabled by CanSpawnDifferenceAwesomeTexts and outside the
         // tutorial.
-        if (CanSpawnDifferenceAwesomeTexts == true && GameplayManager.Instance.IsPlayingTutorial == false)
+        if (CanSpawnDifferenceAwesomeTexts && !GameplayManager.Instance.IsPlayingTutorial)
         {
             SpawnFloatingText(GetFloatingTextValue(), FloatingTextScreenMiddleRoot);
         }
@@ -369,7 +369,7 @@ public class GameplayUI : MonoBehaviour
 
     public void OnPerfectListener()
     {
-        if (GameplayManager.Instance.IsPlayingTutorial == false)
+        if (!GameplayManager.Instance.IsPlayingTutorial)
         {
             SpawnFloatingText(LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(FloatingTextValuePerfect, this), FloatingTextScreenMiddleRoot);
         }
@@ -422,7 +422,7 @@ public class GameplayUI : MonoBehaviour
 
     private void OnLevelNumberChangedListener(int level)
     {
-        if (GameplayManager.Instance.IsBonusLevel == true)
+        if (GameplayManager.Instance.IsBonusLevel)
         {
             string prefix = LocalizationRuntimeManager.Instance.GetCurrentLanguageValueForKey(PrefixTextBonusLevelKey, this);
 
@@ -431,10 +431,10 @@ public class GameplayUI : MonoBehaviour
 
             // Level is zero-based; bonus levels show a count of bonus levels by integer division.
             // Example with BonusLevelMod 5 and level 9: (9 + 1) / 5 shows "2".
-            string num = ((level + 1) / GameplayManager.Instance.BonusLevelMod).ToString();
+            string levelNumber = ((level + 1) / GameplayManager.Instance.BonusLevelMod).ToString();
 
-            LevelText.text = num;
-            LevelTextGameOver.text = num;
+            LevelText.text = levelNumber;
+            LevelTextGameOver.text = levelNumber;
         }
         else
         {
@@ -443,10 +443,10 @@ public class GameplayUI : MonoBehaviour
             LevelPrefixText.text = prefix;
             LevelPrefixTextGameOver.text = prefix;
 
-            string num = (level + 1).ToString();
+            string levelNumber = (level + 1).ToString();
 
-            LevelText.text = num;
-            LevelTextGameOver.text = num;
+            LevelText.text = levelNumber;
+            LevelTextGameOver.text = levelNumber;
         }
 
         // Marks the new level's slot as current without filling it; OnGameWon fills it later.

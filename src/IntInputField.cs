@@ -18,13 +18,13 @@ public class IntInputField : MonoBehaviour, ISelectHandler,
 
     public void OnDeselect(BaseEventData eventData)
     {
-        if (!int.TryParse(InputField.text, out int c))
+        if (!int.TryParse(InputField.text, out int parsedNumber))
         {
             SetCurrentNumberExternal(CurrentNumber);
         }
         else
         {
-            if (c < MinValue || c > MaxValue)
+            if (parsedNumber < MinValue || parsedNumber > MaxValue)
             {
                 SetCurrentNumberExternal(CurrentNumber);
             }
@@ -36,23 +36,23 @@ public class IntInputField : MonoBehaviour, ISelectHandler,
     {
     }
 
-    private void SetCurrentNumber(int c)
+    private void SetCurrentNumber(int number)
     {
-        CurrentNumber           = c;
+        CurrentNumber           = number;
         TextToPreview.text = CurrentNumber.ToString();
         InputFieldBGImage.color = OkColor;
-        OnValueChanged.Invoke(c);
+        OnValueChanged.Invoke(number);
     }
 
 
-    public void SetCurrentNumberExternal(int c)
+    public void SetCurrentNumberExternal(int number)
     {
-        InputField.text = c.ToString();
+        InputField.text = number.ToString();
     }
 
-    private void SetCurrentNumberInternal(int c)
+    private void SetCurrentNumberInternal(int number)
     {
-        SetCurrentNumber(c);
+        SetCurrentNumber(number);
     }
 
     private void Awake()

@@ -119,14 +119,14 @@ public class ScoreManager : MonoBehaviour
 
     public void AddToCurrentScore(int addValue, bool shouldSpawnFloatingText, Vector2 floatingPosition)
     {
-        if (IsScoringAllowed == false)
+        if (!IsScoringAllowed)
         {
             return;
         }
 
         // Floating texts appear only for positive amounts when requested; the score itself is
         // still added.
-        if (addValue > 0 && shouldSpawnFloatingText == true)
+        if (addValue > 0 && shouldSpawnFloatingText)
         {
             OnScoreAdded.Invoke(addValue, floatingPosition);
         }
@@ -191,7 +191,7 @@ public class ScoreManager : MonoBehaviour
 
     private void AddScorePerLevelOver()
     {
-        if (IsScoringAllowed == false)
+        if (!IsScoringAllowed)
         {
             return;
         }
@@ -202,7 +202,7 @@ public class ScoreManager : MonoBehaviour
 
     private void OnGameWon(int levelIndex)
     {
-        if (IsScoringAllowed == false)
+        if (!IsScoringAllowed)
         {
             return;
         }
@@ -211,11 +211,11 @@ public class ScoreManager : MonoBehaviour
 
         // The old best is kept to tell whether UpdateAndSaveMaxScore raised it, which decides the
         // new-record flag.
-        int currentMax = MaxScore;
+        int previousMaxScore = MaxScore;
 
         UpdateAndSaveMaxScore();
 
-        if (currentMax < MaxScore)
+        if (previousMaxScore < MaxScore)
         {
             OnNewRecordReached.Invoke(true);
         }
@@ -231,16 +231,16 @@ public class ScoreManager : MonoBehaviour
 
     private void OnGameOver(int levelIndex)
     {
-        if (IsScoringAllowed == false)
+        if (!IsScoringAllowed)
         {
             return;
         }
 
-        int currentMax = MaxScore;
+        int previousMaxScore = MaxScore;
 
         UpdateAndSaveMaxScore();
 
-        if (currentMax < MaxScore)
+        if (previousMaxScore < MaxScore)
         {
             OnNewRecordReached.Invoke(true);
         }
@@ -255,7 +255,7 @@ public class ScoreManager : MonoBehaviour
     private void OnSetupGameplayDone(bool didWin, bool keepScore)
     {
         // After a win, or when keepScore is set, the score carries into the next level.
-        if (didWin == false && keepScore == false)
+        if (!didWin && !keepScore)
         {
             //reset
             SetCurrentScore(0);

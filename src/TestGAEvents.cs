@@ -10,7 +10,7 @@ public class TestGAEvents : MonoBehaviour
         LogLevelFail(Mathf.RoundToInt(LevelSlider.value));
     }
 
-    public void LogLevelFail(int score)
+    public void LogLevelFail(int level)
     {
         Debug.LogError("EXO_GA not added to debug symbols");
     }

@@ -144,8 +144,8 @@ public class TutorialManager : MonoBehaviour
 		{
 			if (GameplayManager.Instance.IsBonusLevel)
 			{
-				StartCoroutine("CRT5");
-				StartCoroutine("CRT5_Flash");
+				StartCoroutine("Step5CRT");
+				StartCoroutine("Step5FlashCRT");
 			}
 		}
 		else if (GameplayManager.Instance.IsBonusLevel)
@@ -166,10 +166,10 @@ public class TutorialManager : MonoBehaviour
 		}
 	}
 
-	private IEnumerator CRT5()
+	private IEnumerator Step5CRT()
 	{
 		BlackBackgroundObject.SetActive(false);
-		TutorialPanelRootGOLeft.gameObject.SetActive(true);
+		TutorialPanelRootGOLeft.SetActive(true);
 		TutorialStep5.SetActive(true);
 		GameplayManager.Instance.UseEntireScreehAsIgnoreArea = true;
 		float t = 0f;
@@ -184,7 +184,7 @@ public class TutorialManager : MonoBehaviour
 		PlayerPrefs.SetInt("TutorialStep5", 1);
 	}
 
-	private IEnumerator CRT5_Flash()
+	private IEnumerator Step5FlashCRT()
 	{
 		_tempBlinkingMaterial = new Material(ForegroundMaterial);
 		ColoredForegroundObjectMeshRenderer.sharedMaterial = _tempBlinkingMaterial;
@@ -212,13 +212,13 @@ public class TutorialManager : MonoBehaviour
 			VibrationManager.Instance.VibrateWarning();
 			return;
 		}
-		StopCoroutine("CRT5_Flash");
+		StopCoroutine("Step5FlashCRT");
 		ColoredForegroundObjectMeshRenderer.sharedMaterial = ForegroundMaterial;
 		Object.Destroy(_tempBlinkingMaterial);
 		_tempBlinkingMaterial = null;
 		ForegroundObject.SetActive(false);
 		TutorialStep5.SetActive(false);
-		TutorialPanelRootGOLeft.gameObject.SetActive(false);
+		TutorialPanelRootGOLeft.SetActive(false);
 		GameplayManager.Instance.IsUsingIgnoreArea = false;
 		GameplayManager.Instance.UseEntireScreehAsIgnoreArea = false;
 	}
@@ -227,7 +227,7 @@ public class TutorialManager : MonoBehaviour
 	{
 		if (GameplayManager.Instance.IsPlayingTutorial)
 		{
-			TutorialPanelRootGOLeft.gameObject.SetActive(false);
+			TutorialPanelRootGOLeft.SetActive(false);
 			if (TutorialStep2AfterTouch.activeSelf)
 			{
 				TutorialStep2AfterTouch.SetActive(false);
@@ -251,18 +251,18 @@ public class TutorialManager : MonoBehaviour
 		}
 		if (!DidPassStep3 && newLives == 2)
 		{
-			StartCoroutine("CRT3");
-			StartCoroutine("CRT3_Star");
+			StartCoroutine("Step3CRT");
+			StartCoroutine("Step3StarCRT");
 		}
 		if (!DidPassStep4 && newLives == 0)
 		{
 			GameplayManager.Instance.OnLivesChanged.RemoveListener(OnLivesChanged);
-			StartCoroutine("CRT4");
-			StartCoroutine("CRT4_Star");
+			StartCoroutine("Step4CRT");
+			StartCoroutine("Step4StarCRT");
 		}
 	}
 
-	private IEnumerator CRT1()
+	private IEnumerator Step1CRT()
 	{
 		float t = 0f;
 		Vector3 startPos = Camera.main.WorldToScreenPoint(Step1TopPosition.position);
@@ -279,16 +279,16 @@ public class TutorialManager : MonoBehaviour
 	private void StopStep3Star()
 	{
 		StartStarLifeCanvasGroup.gameObject.SetActive(false);
-		StopCoroutine("CRT3_Star");
+		StopCoroutine("Step3StarCRT");
 	}
 
 	private void StopStep4Star()
 	{
 		EndStarLifeCanvasGroup.gameObject.SetActive(false);
-		StopCoroutine("CRT4_Star");
+		StopCoroutine("Step4StarCRT");
 	}
 
-	private IEnumerator CRT3_Star()
+	private IEnumerator Step3StarCRT()
 	{
 		StartStarLifeCanvasGroup.gameObject.SetActive(true);
 		float t = 0f;
@@ -301,7 +301,7 @@ public class TutorialManager : MonoBehaviour
 		}
 	}
 
-	private IEnumerator CRT4_Star()
+	private IEnumerator Step4StarCRT()
 	{
 		EndStarLifeCanvasGroup.gameObject.SetActive(true);
 		float t = 0f;
@@ -314,13 +314,13 @@ public class TutorialManager : MonoBehaviour
 		}
 	}
 
-	private IEnumerator CRT3()
+	private IEnumerator Step3CRT()
 	{
 		if (TutorialStep2AfterTouch.activeSelf)
 		{
 			TutorialStep2AfterTouch.SetActive(false);
 		}
-		TutorialPanelRootGOLeft.gameObject.SetActive(true);
+		TutorialPanelRootGOLeft.SetActive(true);
 		TutorialStep3AfterLifeLoss.SetActive(true);
 		GameplayManager.Instance.UseEntireScreehAsIgnoreArea = true;
 		float t = 0f;
@@ -335,9 +335,9 @@ public class TutorialManager : MonoBehaviour
 		PlayerPrefs.SetInt("TutorialStep3", 1);
 	}
 
-	private IEnumerator CRT4()
+	private IEnumerator Step4CRT()
 	{
-		TutorialPanelRootGOLeft.gameObject.SetActive(true);
+		TutorialPanelRootGOLeft.SetActive(true);
 		TutorialStep4.SetActive(true);
 		GameplayManager.Instance.UseEntireScreehAsIgnoreArea = true;
 		float t = 0f;
@@ -363,7 +363,7 @@ public class TutorialManager : MonoBehaviour
 			}
 			StopStep4Star();
 			TutorialStep4.SetActive(false);
-			TutorialPanelRootGOLeft.gameObject.SetActive(false);
+			TutorialPanelRootGOLeft.SetActive(false);
 			GameplayManager.Instance.IsUsingIgnoreArea = false;
 			GameplayManager.Instance.UseEntireScreehAsIgnoreArea = false;
 		}
@@ -374,7 +374,7 @@ public class TutorialManager : MonoBehaviour
 		if (TutorialStep1BeforeTouch.activeSelf)
 		{
 			TutorialStep1BeforeTouch.SetActive(false);
-			StopCoroutine("CRT1");
+			StopCoroutine("Step1CRT");
 			TutorialStep2AfterTouch.SetActive(true);
 			DidPassStep1 = true;
 			PlayerPrefs.SetInt("TutorialStep1", 1);
@@ -388,7 +388,7 @@ public class TutorialManager : MonoBehaviour
 			}
 			StopStep3Star();
 			TutorialStep3AfterLifeLoss.SetActive(false);
-			TutorialPanelRootGOLeft.gameObject.SetActive(false);
+			TutorialPanelRootGOLeft.SetActive(false);
 			GameplayManager.Instance.IsUsingIgnoreArea = false;
 			GameplayManager.Instance.UseEntireScreehAsIgnoreArea = false;
 		}
@@ -402,16 +402,17 @@ public class TutorialManager : MonoBehaviour
 		{
 			if (GameplayManager.Instance.CurrentLevelIndex == 0)
 			{
-				GameplayUI.Instance.LevelTextGameOver.text = (GameplayUI.Instance.LevelText.text = "Tutorial");
+				GameplayUI.Instance.LevelText.text = "Tutorial";
+				GameplayUI.Instance.LevelTextGameOver.text = "Tutorial";
 			}
 			LevelTextPrefixGO.SetActive(false);
 			GameplayBottomTextRootGO.SetActive(false);
 			if (!DidPassStep1)
 			{
-				TutorialPanelRootGOLeft.gameObject.SetActive(true);
+				TutorialPanelRootGOLeft.SetActive(true);
 				TutorialStep1BeforeTouch.SetActive(true);
 				GameplayUI.Instance.LevelDotsRootRootObject.SetActive(false);
-				StartCoroutine("CRT1");
+				StartCoroutine("Step1CRT");
 				GameplayManager.Instance.IsUsingIgnoreArea = true;
 			}
 			GameplayScoreGO.SetActive(false);
