@@ -265,11 +265,11 @@ public class GameplayManager : MonoBehaviour
         bool isBonusLevel = IsBonusLevel;
         for (int i = 0; i < BonusLevelObjects.Count; i++)
         {
-            BonusLevelObjects[i].SetActive(IsBonusLevel);
+            BonusLevelObjects[i].SetActive(isBonusLevel);
         }
         for (int i = 0; i < NormalLevelObjects.Count; i++)
         {
-            NormalLevelObjects[i].SetActive(!IsBonusLevel);
+            NormalLevelObjects[i].SetActive(!isBonusLevel);
         }
     }
 
@@ -305,11 +305,11 @@ public class GameplayManager : MonoBehaviour
 
         float distanceInUnitsToExpand = normalizedX * MaxXOffsetToInsideUnits;
 
-        float orthho = 2 * Camera.main.orthographicSize;
-        float camWidth = orthho * (Screen.width / (float)(Screen.height));
-        float distanceInWorldSpace = distanceInUnitsToExpand / camWidth * Screen.width;
+        float camHeight = 2 * Camera.main.orthographicSize;
+        float camWidth = camHeight * (Screen.width / (float)(Screen.height));
+        float distanceInScreenPixels = distanceInUnitsToExpand / camWidth * Screen.width;
 
-        return new Vector2(mousePos.x + distanceInWorldSpace, mousePos.y);
+        return new Vector2(mousePos.x + distanceInScreenPixels, mousePos.y);
     }
 
     void Awake()
@@ -468,8 +468,7 @@ public class GameplayManager : MonoBehaviour
                     sb.Append(';');
             }
 
-            string asValueToSave = sb.ToString();
-            PlayerPrefs.SetString(PPKey_LevelCurve, asValueToSave);
+            PlayerPrefs.SetString(PPKey_LevelCurve, sb.ToString());
             PlayerPrefs.SetInt(PPKey_LevelIndexForCurve, CurrentLevelIndex);
         }
         else
@@ -480,19 +479,19 @@ public class GameplayManager : MonoBehaviour
 
             string[] tokens = curveString.Split(';');
 
-            float[] keysAsString = new float[tokens.Length];
+            float[] keysAsFloats = new float[tokens.Length];
             for (int i = 0; i < tokens.Length; i++)
             {
-                keysAsString[i] = float.Parse(tokens[i], System.Globalization.CultureInfo.InvariantCulture);
+                keysAsFloats[i] = float.Parse(tokens[i], System.Globalization.CultureInfo.InvariantCulture);
             }
 
-            Keyframe[] keys = new Keyframe[keysAsString.Length / 2];
-            for (int i = 0; i < keysAsString.Length; i += 2)
+            Keyframe[] keys = new Keyframe[keysAsFloats.Length / 2];
+            for (int i = 0; i < keysAsFloats.Length; i += 2)
             {
                 keys[i / 2] = new Keyframe()
                 {
-                    time = keysAsString[i],
-                    value = keysAsString[i + 1]
+                    time = keysAsFloats[i],
+                    value = keysAsFloats[i + 1]
                 };
             }
             curveForLevel.keys = keys;
@@ -575,8 +574,8 @@ public class GameplayManager : MonoBehaviour
 
             if (currentDifferenceIndex <= maxDifferenceIndex)
             {
-                float difComp = differencesToReport[currentDifferenceIndex];
-                if (lastDifference > difComp && currentDifference < difComp)
+                float differenceToReport = differencesToReport[currentDifferenceIndex];
+                if (lastDifference > differenceToReport && currentDifference < differenceToReport)
                 {
                     currentDifferenceIndex++;
                     OnReportDifferenceAchieved.Invoke();

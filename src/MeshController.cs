@@ -146,16 +146,15 @@ public class MeshController : MonoBehaviour
                 }
                 else if (Physics.SphereCast(mouseRay, DeformEnterSphereCastRadius, out hit, 100f, LayerMask))
                 {
-                    // New - Get other object that is presumably left side or right side for deforming mesh
+                    // Get other object that is presumably left side or right side for deforming mesh
                     Vector3 finalDetectionPos;
-                    if (Physics.SphereCast(mouseRay, FrontSideDetectionSphereCastRadius, out RaycastHit sphereHitLeftRight,100f,LayerMask))
+                    if (Physics.SphereCast(mouseRay, FrontSideDetectionSphereCastRadius, out RaycastHit frontHit,100f,LayerMask))
                     {
-                        finalDetectionPos = sphereHitLeftRight.point;
+                        finalDetectionPos = frontHit.point;
                     }
                     else // In case it hits nothing
                     {
-                        float rayDistance = hit.distance;
-                        _meshZPlane.Raycast(mouseRay,out rayDistance);
+                        _meshZPlane.Raycast(mouseRay, out float rayDistance);
 
                         finalDetectionPos = mouseRay.origin + mouseRay.direction * rayDistance;
                     }

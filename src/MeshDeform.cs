@@ -24,7 +24,7 @@ public class MeshDeform : MonoBehaviour
     private Vector3 _positionOffset;
     private Transform _transform;
     private Vector3[] _ringVerticesToApply;
-    private Vector3[] _lastRingVerticesApplied;
+    private Vector3[] _targetRingVertices;
     private Vector3[] _initialRingVertices;
     private bool _shouldInitOnEnable;
     public bool RecalculateNormals;
@@ -47,9 +47,9 @@ public class MeshDeform : MonoBehaviour
     [Header("Radius")] 
     public float RadiusFactor = 1.05f;
     
-    public void SetTargetVerticesForComparison(Vector3[] v)
+    public void SetTargetVerticesForComparison(Vector3[] targetRingVertices)
     {
-        _lastRingVerticesApplied = v;
+        _targetRingVertices = targetRingVertices;
     }
 
     private void OnDrawGizmosSelected()
@@ -179,9 +179,8 @@ public class MeshDeform : MonoBehaviour
             ScaleShadowTransform.localScale = _newScaleShadow;
         }
 
-        int ringCountT = RingIndices.Count;
-        _initialRingVertices = new Vector3[ringCountT];
-        for (var r = 0; r < ringCountT; r++)
+        _initialRingVertices = new Vector3[ringCount];
+        for (var r = 0; r < ringCount; r++)
         {
             _initialRingVertices[r] = _vertices[RingIndices[r][0]];
         }
@@ -263,9 +262,7 @@ public class MeshDeform : MonoBehaviour
 
         int vertexCount = _vertices.Length;
 
-        Vector3 firstRingVerticesAfterDeformSample = Vector3.zero;
-
-        float newRadiusTooSmallDif = GameplayManager.Instance.New3XPercentageTooDeep;
+        float percentageTooDeep = GameplayManager.Instance.New3XPercentageTooDeep;
         bool shouldLoseALife = false;
         float s = GameplayManager.Instance.CurrentActiveScale;
         for (int v = 0; v < vertexCount; v++)
@@ -306,10 +303,6 @@ public class MeshDeform : MonoBehaviour
             {
                 int ringVertIndex = ringList[rv];
                 var ringVert = _vertices[ringVertIndex];
-                if (rv == 3)
-                {
-                    firstRingVerticesAfterDeformSample = ringVert;
-                }
 
                 //Simple XZ direction movement
                 float unitX = -ringVert.x;
@@ -344,14 +337,14 @@ public class MeshDeform : MonoBehaviour
 
                     if (rv == 3)
                     {
-                        //When the deform makes the ring too small compared to the last applied target, drop 1 life
-                        float currentFirstRingSqrMag =
+                        //When the deform makes the ring too small compared to the target, drop 1 life
+                        float ringSqrMag =
                             ringVert.x * ringVert.x + ringVert.z * ringVert.z;
-                        var radsToCheck = _lastRingVerticesApplied[ringIndex];
-                        var sqrRadsToCheck = radsToCheck.x * radsToCheck.x + radsToCheck.z * radsToCheck.z;
+                        var targetRingVert = _targetRingVertices[ringIndex];
+                        var targetSqrMag = targetRingVert.x * targetRingVert.x + targetRingVert.z * targetRingVert.z;
 
-                        if (sqrRadsToCheck > DeformMinRadiusSqrToCheck && currentFirstRingSqrMag <
-                            sqrRadsToCheck * newRadiusTooSmallDif)
+                        if (targetSqrMag > DeformMinRadiusSqrToCheck && ringSqrMag <
+                            targetSqrMag * percentageTooDeep)
                         {
                             shouldLoseALife = true;
                         }
@@ -363,9 +356,9 @@ public class MeshDeform : MonoBehaviour
         if (ScaleShadowTransform != null && RingIndices.Count > 0)
         {
             //Change shadow scale to lowest point
-            Vector3 t = _vertices[RingIndices[RingIndices.Count - 2][0]];
-            t.y = 0;
-            float minDistTar = t.magnitude;
+            Vector3 lowestRingVert = _vertices[RingIndices[RingIndices.Count - 2][0]];
+            lowestRingVert.y = 0;
+            float minDistTar = lowestRingVert.magnitude;
             float scaleTar = (minDistTar - MinVertexRadius) / (MaxVertexRadius - MinVertexRadius);
             _newScaleShadow.x = _newScaleShadow.y = _newScaleShadow.z = Mathf.Lerp(MinVertexRadius, MaxShadowScale, scaleTar);
             ScaleShadowTransform.localScale = _newScaleShadow;
@@ -397,9 +390,9 @@ public class MeshDeform : MonoBehaviour
 
     public void InflateToReference()
     {
-        MeshDeform deformRawMesh = GameplayManager.Instance.ReferenceCylinderMeshDeform;
+        MeshDeform referenceDeform = GameplayManager.Instance.ReferenceCylinderMeshDeform;
 
-        var vertices = deformRawMesh._vertices;
+        var referenceVertices = referenceDeform._vertices;
 
         bool didDeform = false;
 
@@ -407,17 +400,17 @@ public class MeshDeform : MonoBehaviour
 
         for (var r = 0; r < ringCount; r++)
         {
-            var ringVertsMe = RingIndices[r];
-            Vector3 ringVertsSampleMe = _vertices[ringVertsMe[0]];
-            Vector3 ringVertsSampleRaw = deformRawMesh._vertices[ringVertsMe[0]];
-            if (ringVertsSampleMe.x * ringVertsSampleMe.x + ringVertsSampleMe.z * ringVertsSampleMe.z <
-                ringVertsSampleRaw.x * ringVertsSampleRaw.x + ringVertsSampleRaw.z * ringVertsSampleRaw.z)
+            var ringVertIndices = RingIndices[r];
+            Vector3 ownSample = _vertices[ringVertIndices[0]];
+            Vector3 referenceSample = referenceDeform._vertices[ringVertIndices[0]];
+            if (ownSample.x * ownSample.x + ownSample.z * ownSample.z <
+                referenceSample.x * referenceSample.x + referenceSample.z * referenceSample.z)
             {
-                int ringVertCount = ringVertsMe.Count;
+                int ringVertCount = ringVertIndices.Count;
                 for (var v = 0; v < ringVertCount; v++)
                 {
-                    int vertIndex = ringVertsMe[v];
-                    var refVert = vertices[vertIndex];
+                    int vertIndex = ringVertIndices[v];
+                    var refVert = referenceVertices[vertIndex];
                     refVert.x *= 0.95f;
                     refVert.z *= 0.95f;
                     _vertices[vertIndex] = refVert;
@@ -495,10 +488,10 @@ public class MeshDeform : MonoBehaviour
 
         int insidePoints = 0;
 
-        int rc = _reusedOnePerRingVertices.Length;
+        int ringCount = _reusedOnePerRingVertices.Length;
         float minPercent = GameplayManager.Instance.New3XPercentageSmaller;
 
-        for (int r = 0; r < rc; r++)
+        for (int r = 0; r < ringCount; r++)
         {
             if (r != 1)
             {
@@ -516,12 +509,12 @@ public class MeshDeform : MonoBehaviour
             }
         }
 
-        return insidePoints / (float) rc;
+        return insidePoints / (float) ringCount;
     }
 
     public float GetMaxInsideDifference(Vector3[] targetRingVertices)
     {
-        float totalDif = 0;
+        float maxDif = 0;
         for (int r = 0, c = _reusedOnePerRingVertices.Length; r < c; r++)
         {
             if (r < 3 || r == c - 3 || r == c - 2)
@@ -530,13 +523,13 @@ public class MeshDeform : MonoBehaviour
             }
 
             float posDif = _reusedOnePerRingVertices[r].z - targetRingVertices[r].z;
-            if (posDif > 0f && posDif > totalDif)
+            if (posDif > 0f && posDif > maxDif)
             {
-                totalDif = posDif;
+                maxDif = posDif;
             }
         }
 
-        return totalDif;
+        return maxDif;
     }
 
     public static float EqualityCheck(Vector3[] ringVerticesA, Vector3[] ringVerticesB)
@@ -544,7 +537,6 @@ public class MeshDeform : MonoBehaviour
         float totalDif = 0f;
         int ringVerticesALength = ringVerticesA.Length;
         int ringVerticesBLength = ringVerticesB.Length;
-        int ringVerticesLength = ringVerticesALength;
         if (ringVerticesALength != ringVerticesBLength)
         {
             Debug.LogError("MeshDeform: Different Ring Index Count at equality check");
@@ -553,7 +545,7 @@ public class MeshDeform : MonoBehaviour
         {
             for (int r = 0, c = ringVerticesBLength; r < c; r++)
             {
-                if (r < 3 || r == ringVerticesLength - 3 || r == ringVerticesLength - 2)
+                if (r < 3 || r == ringVerticesALength - 3 || r == ringVerticesALength - 2)
                 {
                     continue;
                 }
@@ -583,9 +575,7 @@ public class MeshDeform : MonoBehaviour
         {
             for (int r = 0, c = RingIndices.Count; r < c; r++)
             {
-                var dyFix = ringVertices[r];
-                dyFix.y = ringVertices[r].y;
-                Vector3 ringOriginalBase = new Vector3(0f, dyFix.y, 0f);
+                Vector3 ringOriginalBase = new Vector3(0f, ringVertices[r].y, 0f);
                 Vector3 ringOriginalVert = ringVertices[r] - ringOriginalBase;
                 float ringOriginalDist = ringOriginalVert.magnitude;
 

@@ -59,9 +59,9 @@ public class PotteryModelData : ScriptableObject
         int possibilities = curveGenerationParameters.MaxMiddlePointCount - curveGenerationParameters.MinMiddlePointCount + 1;
         for (int i = 0; i < PresampledCurveCount; i++)
         {
-            var min = curveGenerationParameters.MinMiddlePointCount + i * possibilities / PresampledCurveCount;
-            Debug.Log($"Min [{i}] = {min}");
-            PresampledCurvesList.Add(curveGenerationParameters.GenerateCurve(min, min));
+            var middlePointCount = curveGenerationParameters.MinMiddlePointCount + i * possibilities / PresampledCurveCount;
+            Debug.Log($"Min [{i}] = {middlePointCount}");
+            PresampledCurvesList.Add(curveGenerationParameters.GenerateCurve(middlePointCount, middlePointCount));
         }
     }
 
@@ -101,11 +101,10 @@ public class PotteryModelData : ScriptableObject
             var state = UnityEngine.Random.state;
             UnityEngine.Random.InitState(levelIndex);
             var curveGenerationParameters = CurveGenerationParametersList[UnityEngine.Random.Range(0, CurveGenerationParametersList.Count)];
-            int x;
-            int min = x =
+            int middlePointCount =
                 Mathf.Clamp(Mathf.CeilToInt((float) (levelIndex + 1) / LevelsForMiddlePointCountIncrease),
                     MinMiddlePointCount, MaxMiddlePointCount);
-            Curve = curveGenerationParameters.GenerateCurve(min, x);
+            Curve = curveGenerationParameters.GenerateCurve(middlePointCount, middlePointCount);
             UnityEngine.Random.state = state;
         }
     }
