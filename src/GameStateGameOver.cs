@@ -12,8 +12,8 @@ public class GameStateGameOver : State
     {
         base.OnStateStart(lastState);
 
-        GameStateSetup gss = GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup;
-        gss.AutoGoToGameplay = true;
+        GameStateSetup setupState = GameLogic.Instance.GetState<GameStateSetup>();
+        setupState.AutoGoToGameplay = true;
     }
 
     public override void OnStateEnd(State nextState)

@@ -31,14 +31,14 @@ public class GameStateGameplay : StateAsStateMachine
     [ContextMenu("GoToExecuting")]
     public void GoToExecuting()
     {
-        StateAsStateMachine state = GameLogic.Instance.GetState<GameStateGameplay>() as StateAsStateMachine;
+        GameStateGameplay state = GameLogic.Instance.GetState<GameStateGameplay>();
         state.MySubStateMachine.ChangeState<GameplaySubStateExecuting>();
     }
 
     [ContextMenu("GoToWaitingForInput")]
     public void GoToWaitingForInput()
     {
-        StateAsStateMachine state = GameLogic.Instance.GetState<GameStateGameplay>() as StateAsStateMachine;
+        GameStateGameplay state = GameLogic.Instance.GetState<GameStateGameplay>();
         state.MySubStateMachine.ChangeState<GameplaySubStateWaitingForInput>();
     }
 

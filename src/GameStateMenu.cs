@@ -16,8 +16,8 @@ public class GameStateMenu : State
             VolumeSlider.value = AudioManager.Instance.SliderVolume;
         }
 
-        GameStateSetup gss = GameLogic.Instance.GetState<GameStateSetup>() as GameStateSetup;
-        gss.AutoGoToGameplay = true; //Menu is always transparent
+        GameStateSetup setupState = GameLogic.Instance.GetState<GameStateSetup>();
+        setupState.AutoGoToGameplay = true; //Menu is always transparent
     }
 
     public override void OnStateUpdate (float t)

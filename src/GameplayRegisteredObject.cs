@@ -19,10 +19,10 @@ public class GameplayRegisteredObject : MonoBehaviour {
         {
             IsRegistered = false;
 
-            GameplayManager i = GameplayManager.Instance;
-            if (i != null)
+            GameplayManager manager = GameplayManager.Instance;
+            if (manager != null)
             {
-                i.Unregister(this);
+                manager.Unregister(this);
             }
         }
     }

@@ -46,8 +46,7 @@ public class StateMachine : MonoBehaviour {
     {
         foreach (var state in States)
         {
-            var t = state.GetType();
-            if (typeof(T) == t)
+            if (state.GetType() == typeof(T))
             {
                 ChangeState(state);
                 return;
